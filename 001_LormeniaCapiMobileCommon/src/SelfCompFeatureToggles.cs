@@ -1,0 +1,6 @@
+namespace Lormenia.Capi.Mobile.Common
+{
+    public class SelfCompFeatureToggles
+    {
+    }
+}

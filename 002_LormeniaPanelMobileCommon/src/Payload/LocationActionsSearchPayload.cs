@@ -1,0 +1,9 @@
+using Lormenia.Panel.Mobile.Common.Model;
+
+namespace Lormenia.Panel.Mobile.Common.Payload
+{
+    public class LocationActionsSearchPayload
+    {
+        public MobileLocationAction MobileLocationAction { get; set; }
+    }
+}

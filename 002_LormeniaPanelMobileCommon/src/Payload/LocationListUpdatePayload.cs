@@ -1,0 +1,7 @@
+namespace Lormenia.Panel.Mobile.Common.Payload
+{
+    public class LocationListUpdatePayload
+    {
+        public int LocationListId { get; set; }
+    }
+}

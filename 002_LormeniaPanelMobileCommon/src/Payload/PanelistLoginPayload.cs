@@ -1,0 +1,7 @@
+namespace Lormenia.Panel.Mobile.Common.Payload
+{
+    public class PanelistLoginPayload
+    {
+        public string AccessToken { get; set; }
+    }
+}

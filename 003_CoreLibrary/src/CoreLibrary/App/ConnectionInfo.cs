@@ -1,0 +1,8 @@
+namespace CoreLibrary.App
+{
+    public struct ConnectionInfo
+    {
+        public bool IsOnline { get; set; }
+        public ConnectionType ConnectionType { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using CoreLibrary.Sychronization;
+
+namespace CoreLibrary.App
+{
+    public interface IHttpRequestProvider
+    {
+        IHttpRequest CreateRequest();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CoreLibrary.App.MessageSystem
+{
+	public interface IMessageReceiver
+	{
+		void ProcessMessage(Message message);
+	}
+}

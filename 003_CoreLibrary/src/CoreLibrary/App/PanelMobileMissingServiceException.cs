@@ -1,0 +1,11 @@
+using System;
+
+namespace CoreLibrary.App
+{
+    public class PanelMobileMissingServiceException : PanelMobileException
+    {
+        public PanelMobileMissingServiceException(Type type) : base($"Cannot find registered service: {type.FullName}")
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using CoreLibrary.Data.Model;
+
+namespace CoreLibrary.Data
+{
+    public class ScriptPrefDataManager : BasePrefDataManager<CoreDatabaseManager, ScriptPref>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CoreLibrary
+{
+    public interface ILogChecker
+    {
+        bool IsOfflineException(Exception ex);
+    }
+}

@@ -1,0 +1,7 @@
+namespace CoreLibrary
+{
+    public interface INotificationManager
+    {
+        void DisplayNotification(string Message);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace CoreLibrary.Sychronization
+{
+    public interface IHttpClientProvider
+    {
+        HttpClient CreateHttpClient();
+    }
+}

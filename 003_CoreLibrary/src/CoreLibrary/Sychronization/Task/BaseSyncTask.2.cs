@@ -1,0 +1,4 @@
+namespace CoreLibrary.Sychronization.Task
+{
+    public delegate void SyncTaskEventHandler(object sender, SyncTaskEventArgs args);
+}
