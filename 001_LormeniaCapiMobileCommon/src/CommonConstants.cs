@@ -66,7 +66,8 @@ namespace Lormenia.Capi.Mobile.Common
         {
             Windows,
             Android,
-            iOS
+            iOS,
+            Unknown
         }
 
         /// <summary>
@@ -86,7 +87,11 @@ namespace Lormenia.Capi.Mobile.Common
             Sync,
             Application,
             SurveyEngine,
-            SurveyEngineUrlInterceptor
+            SurveyEngineUrlInterceptor,
+            Connectivity,
+            DeviceControl,
+            GeoLocation,
+            Unknown
         }
 
         /// <summary>

@@ -10,7 +10,10 @@ namespace Lormenia.Panel.Mobile.Common
             Sync,
             Application,
 			SurveyEngine,
-			SurveyEngineUrlInterceptor
+			SurveyEngineUrlInterceptor,
+			Connectivity,
+			DeviceManager,
+			GeoLocation
 		}
 
         public enum EventLogType

@@ -21,6 +21,8 @@ namespace CoreLibrary
         {
             _jobTypeMap[typeof(ScriptFunctionStartSurveyJob)] = ScheduledJobType.ScriptFunctionStartSurvey;
             _jobTypeMap[typeof(UploadEventLogsJob)] = ScheduledJobType.UploadEventLogs;
+            _jobTypeMap[typeof(DownloadLocationsJob)] = ScheduledJobType.DownloadLocations;
+            _jobTypeMap[typeof(CleanUpLocationScriptHistoryJob)] = ScheduledJobType.CleanUpLocationScriptHistory;
         }
 
         private ScheduledJobType GetScheduledJobType(Type type)

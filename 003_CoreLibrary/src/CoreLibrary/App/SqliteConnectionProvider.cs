@@ -18,17 +18,17 @@ namespace CoreLibrary.App
 
         public static SQLite.SQLiteConnection Create(String databasePath, SQLite.SQLiteOpenFlags flags, bool storeDateTimeAsTick)
         {
-            return new SQLite.SQLiteConnection(databasePath, flags, storeDateTimeAsTick, null);
+            return new SQLite.SQLiteConnection(databasePath, flags, storeDateTimeAsTick);
         }
 
         public static SQLite.SQLiteConnection Create(String databasePath, SQLite.TableMapping tableMappings){
 
-          return new SQLite.SQLiteConnection(databasePath, SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create, true, tableMappings);
+          return new SQLite.SQLiteConnection(databasePath, SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create, true);
         }
 
         public static SQLite.SQLiteConnection Create(String databasePath, SQLite.SQLiteOpenFlags flags, SQLite.TableMapping tableMapping, bool storeDateTimeAsTick)
         {
-            return new SQLite.SQLiteConnection(databasePath, flags, storeDateTimeAsTick, tableMapping);
+            return new SQLite.SQLiteConnection(databasePath, flags, storeDateTimeAsTick);
         }
 	}
 }

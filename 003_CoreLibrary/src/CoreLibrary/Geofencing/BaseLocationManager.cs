@@ -227,7 +227,7 @@ namespace CoreLibrary.Geofencing
                 return new LocationDataContainer(location, action, triggerType);
             }
 
-            EventLogger.AppError($"Location triggered, but cannot find LocationId: {locationId} in database", asUserAlert: false);
+            EventLogger.AppError($"Location triggered, but cannot find LocationId: {locationId} in database");
 
             return null;
         }

@@ -28,12 +28,16 @@ namespace CoreLibrary.Sychronization
             _syncTypeMap[typeof(LoginTask)] = SyncTaskType.Login;
             _syncTypeMap[typeof(UploadPanelistInfoTask)] = SyncTaskType.PanelistInfo;
             _syncTypeMap[typeof(UploadEventLogsTask)] = SyncTaskType.UploadEventLogs;
+            _syncTypeMap[typeof(DownloadLocationsAndActionsTask)] = SyncTaskType.GetLocationsAndActions;
+            _syncTypeMap[typeof(DownloadLocationsTask)] = SyncTaskType.GetLocations;
 
             _syncTaskDefMap[SyncTaskType.RegisterDevice] = SyncTaskDef.Create(SyncTaskType.RegisterDevice, SyncDirection.Sending);
             _syncTaskDefMap[SyncTaskType.Activation] = SyncTaskDef.Create(SyncTaskType.Activation, SyncDirection.Receiving);
             _syncTaskDefMap[SyncTaskType.Login] = SyncTaskDef.Create(SyncTaskType.Login, SyncDirection.Sending);
             _syncTaskDefMap[SyncTaskType.PanelistInfo] = SyncTaskDef.Create(SyncTaskType.PanelistInfo, SyncDirection.Sending);
             _syncTaskDefMap[SyncTaskType.UploadEventLogs] = SyncTaskDef.Create(SyncTaskType.UploadEventLogs, SyncDirection.Sending);
+            _syncTaskDefMap[SyncTaskType.GetLocationsAndActions] = SyncTaskDef.Create(SyncTaskType.GetLocationsAndActions, SyncDirection.Receiving);
+            _syncTaskDefMap[SyncTaskType.GetLocations] = SyncTaskDef.Create(SyncTaskType.GetLocations, SyncDirection.Receiving);
         }
 
         private SyncTaskDef GetSyncTaskDef(SyncTaskType type)

@@ -1,5 +1,4 @@
 using System;
-using CoreLibrary.App.FileSystem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 

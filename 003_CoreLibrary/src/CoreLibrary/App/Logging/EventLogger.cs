@@ -10,7 +10,6 @@ using static Lormenia.Panel.Mobile.Common.CommonConstants;
 using Newtonsoft.Json;
 using System.Text;
 using System.Net;
-using CoreLibrary.App.Exceptions;
 using CoreLibrary.App.Configs;
 using CoreLibrary.Geofencing;
 
@@ -28,7 +27,7 @@ namespace CoreLibrary.App.Logging
         public static void AppInfo(string message)
         {
             new LogBuilder(EventLogType.Info, message)
-                .Category(EventLogCategory.AppLog)
+                .Category(EventLogCategory.Application)
                 .Log();
         }
 
@@ -42,7 +41,7 @@ namespace CoreLibrary.App.Logging
             if (crash)
             {
                 new LogBuilder(EventLogType.Error, message)
-                .Category(EventLogCategory.AppLog)
+                .Category(EventLogCategory.Application)
                 .Exception(exception)
 				.Property("ErrorType", "Crash")
                 .Log();
@@ -50,7 +49,7 @@ namespace CoreLibrary.App.Logging
             else
             {
                 new LogBuilder(EventLogType.Error, message)
-                .Category(EventLogCategory.AppLog)
+                .Category(EventLogCategory.Application)
                 .Exception(exception)
                 .Log();
             }
@@ -170,7 +169,7 @@ namespace CoreLibrary.App.Logging
                 }
                 
                 _message = message;
-                _category = EventLogCategory.AppLog;
+                _category = EventLogCategory.Application;
                 _type = type;
                 _eventLogDataManager = new EventLogDataManager();
             }

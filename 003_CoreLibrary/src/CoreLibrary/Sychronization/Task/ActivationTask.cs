@@ -37,7 +37,7 @@ namespace CoreLibrary.Sychronization.Task
 
         private void OnTaskSkipped(object sender, SyncTaskEventArgs args)
         {
-            if (args.SkipReason == SkipReason.NETWORK_ERROR)
+            if (args.SkipReason == SyncSkipReason.NoConnection)
             {
                 NotifyFinished(false);
             }

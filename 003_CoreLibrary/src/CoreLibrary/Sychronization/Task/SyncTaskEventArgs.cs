@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using CoreLibrary.App;
+using CoreLibrary.Http;
 
 namespace CoreLibrary.Sychronization.Task
 {

@@ -3,12 +3,12 @@ using System.Linq;
 using Lormenia.Capi.Mobile.Common;
 using Lormenia.Capi.Mobile.Common.Model;
 using Lormenia.Capi.Mobile.Common.Payloads;
-using Lormenia.Panel.Mobile.Common.CommonConstants;
 using CoreLibrary.Data;
 using CoreLibrary.Data.Model;
 using CoreLibrary.App;
 using CoreLibrary.App.Logging;
-using HttpRequestFactory = Lormenia.Panel.Mobile.Common.Http.HttpRequestFactory;
+using CoreLibrary.Http;
+using HttpRequestFactory = CoreLibrary.Sychronization.HttpRequestFactory;
 
 using CommonConstants = Lormenia.Capi.Mobile.Common.CommonConstants;
 using CoreEventLogCategory = Lormenia.Panel.Mobile.Common.CommonConstants.EventLogCategory;
@@ -171,7 +171,7 @@ namespace CoreLibrary.Sychronization.Task
             if (type == CoreEventLogType.Error)
                 return CommonConstants.EventLogType.Error;
             else
-                return CommonConstants.EventLogType.Information;
+                return CommonConstants.EventLogType.Info;
         }
     }
 }
