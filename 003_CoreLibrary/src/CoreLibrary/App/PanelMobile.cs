@@ -15,10 +15,11 @@ namespace CoreLibrary.App
         public void Initialize(IPlatformInitializer platformInitializer)
         {
             PanelMobilePathProvider.Instance.Initialize(platformInitializer.GetRoot());
-            platformInitializer.InitializeServices();
-            ConfigService.Initialize(GetService<IFileManager>());
+            // The services read preferences as they are created, so the tables come first.
             new CoreDatabaseManager().CreateDatabase();
             new DeviceDatabaseManager().CreateDatabase();
+            platformInitializer.InitializeServices();
+            ConfigService.Initialize(GetService<IFileManager>());
             platformInitializer.RegisterSystemScheduledJobs();
         }
 
