@@ -94,6 +94,18 @@ namespace PanelApp.Tests.Core
 
         public bool IsOfflineException(Exception ex) => ex is System.Net.Http.HttpRequestException;
 
+        /// <summary>
+        /// Starts background services outside xunit's synchronization context, which would otherwise wait for
+        /// their never-ending BackgroundWorker operations at the end of each test.
+        /// </summary>
+        public static void OutsideTestContext(Action start)
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try { start(); }
+            finally { SynchronizationContext.SetSynchronizationContext(context); }
+        }
+
         /// <summary>Polls until the condition holds or the time is up.</summary>
         public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
         {
