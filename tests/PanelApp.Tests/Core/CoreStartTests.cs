@@ -27,7 +27,7 @@ namespace PanelApp.Tests.Core
         public void MissingServiceAndUninitializedPathsThrow()
         {
             CorePlatform.Start();
-            Assert.Throws<PanelMobileMissingServiceException>(() => PanelMobile.Instance.GetService<IScreenManager>());
+            Assert.Throws<PanelMobileMissingServiceException>(() => PanelMobile.Instance.GetService<ILogChecker>());
             Assert.Throws<PanelMobilePathNotInitailizedException>(() => new PanelMobilePathProvider().Database);
         }
 
