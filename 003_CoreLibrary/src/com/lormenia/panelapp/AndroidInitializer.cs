@@ -1,13 +1,9 @@
 using CoreLibrary;
 using CoreLibrary.App;
 using CoreLibrary.App.AlertTrack;
-using CoreLibrary.App.Handler;
-using CoreLibrary.Data.DTO.TrackAction.Visibility;
+using CoreLibrary.Geofencing;
 using CoreLibrary.Scheduler;
 using CoreLibrary.Sychronization;
-using CoreLibrary.Sychronization.UploadHandler;
-using CoreLibrary.Sychronization.UploadHandler.Pipeline;
-using CoreLibrary.Sychronization.UploadHandler.UploadProcessor;
 
 namespace com.lormenia.panelapp
 {
@@ -38,13 +34,19 @@ namespace com.lormenia.panelapp
             PanelMobile.Instance.Provide(new AlertBatchService());
             PanelMobile.Instance.Provide<IFileManager>(new AndroidFileManager());
             PanelMobile.Instance.Provide<IScreenManager>(new AndroidScreenManager());
-            PanelMobile.Instance.Provide<IHttpClientProvider>(new AndroidHttpClientProvider());
+            PanelMobile.Instance.Provide<IHttpClientProvider>(new DefaultHttpClientProvider());
+            PanelMobile.Instance.Provide<ILocationManager>(new AndroidLocationManager());
+            PanelMobile.Instance.Provide<ILocationScriptManager>(new LocationScriptManager());
         }
 
         public void RegisterSystemScheduledJobs()
         {
             PanelMobile.Instance.GetService<IScheduledJobService>().AddScheduledJob(
                 ScheduledJobInfoFactory.CreateUploadEventLogsJob());
+            PanelMobile.Instance.GetService<IScheduledJobService>().AddScheduledJob(
+                ScheduledJobInfoFactory.CreateDownloadLocation());
+            PanelMobile.Instance.GetService<IScheduledJobService>().AddScheduledJob(
+                ScheduledJobInfoFactory.CreateCleanUpLocationScriptHistoryJob());
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using CoreLibrary.App;
 using CoreLibrary.App.Logging;
 using System;
 
-namespace com.lormenia.panelapp
+namespace com.lormenia.panelapp.utils
 {
     public class NetworkManager : ConnectivityManager.NetworkCallback
     {

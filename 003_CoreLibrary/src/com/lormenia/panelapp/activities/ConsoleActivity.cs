@@ -7,7 +7,6 @@ using Android.Widget;
 using CoreLibrary.App;
 using CoreLibrary.App.Configs;
 using CoreLibrary.App.Logging;
-using CoreLibrary.App.LogManager;
 using CoreLibrary.App.MessageSystem;
 using CoreLibrary.App.Presenters;
 using CoreLibrary.Sychronization;

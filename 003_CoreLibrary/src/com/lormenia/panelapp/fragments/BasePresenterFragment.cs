@@ -1,6 +1,5 @@
 using Android.OS;
 using CoreLibrary.App.Logging;
-using CoreLibrary.App.LogManager;
 using CoreLibrary.App.Presenters;
 
 namespace com.lormenia.panelapp.fragments

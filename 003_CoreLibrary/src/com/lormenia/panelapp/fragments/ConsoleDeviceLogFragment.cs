@@ -11,6 +11,7 @@ using CoreLibrary.Sychronization;
 using CoreLibrary.Sychronization.Task;
 using Lormenia.Panel.Mobile.Common;
 using System;
+using Message = CoreLibrary.App.MessageSystem.Message;
 using System.Collections.Generic;
 
 namespace com.lormenia.panelapp.fragments
@@ -118,11 +119,11 @@ namespace com.lormenia.panelapp.fragments
 
                 if (log.Type == CommonConstants.EventLogType.Error)
                 {
-                    view.SetBackgroundResource(Resource.Drawable.log_message_background);
+                    view.SetBackgroundResource(Resource.Drawable.log_error_background);
                 }
                 else
                 {
-                    view.SetBackgroundResource(Resource.Drawable.log_error_background);
+                    view.SetBackgroundResource(Resource.Drawable.log_message_background);
                 }
 
                 return view;

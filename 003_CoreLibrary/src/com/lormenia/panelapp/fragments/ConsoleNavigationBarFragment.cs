@@ -20,6 +20,7 @@ namespace com.lormenia.panelapp.fragments
         private RelativeLayout _btnRefresh;
         private RelativeLayout _btnSettings;
         private RelativeLayout _btnBack;
+        private RelativeLayout _btnSend;
 
         private StateListDrawable _buttonBackgroundDrawable;
 
@@ -81,6 +82,9 @@ namespace com.lormenia.panelapp.fragments
             SetMenuButtonColor(_btnBack);
             _btnBack.Click += OnBackClicked;
 
+            _btnSend = (RelativeLayout)rootView.FindViewById(Resource.Id.navMenu_bt_send);
+            _btnSend.Click += OnSendClicked;
+
             DisplayWebViewToolbarButtons();
         }
 
@@ -117,6 +121,7 @@ namespace com.lormenia.panelapp.fragments
                 _btnRefresh.Visibility = ViewStates.Visible;
                 _btnSettings.Visibility = ViewStates.Visible;
                 _btnBack.Visibility = ViewStates.Gone;
+                _btnSend.Visibility = ViewStates.Gone;
             });
         }
 
@@ -129,6 +134,7 @@ namespace com.lormenia.panelapp.fragments
                 _btnHome.Visibility = ViewStates.Gone;
                 _btnRefresh.Visibility = ViewStates.Gone;
                 _btnSettings.Visibility = ViewStates.Gone;
+                _btnSend.Visibility = ViewStates.Visible;
             });
         }
 
@@ -141,6 +147,7 @@ namespace com.lormenia.panelapp.fragments
                 _btnHome.Visibility = ViewStates.Gone;
                 _btnRefresh.Visibility = ViewStates.Gone;
                 _btnSettings.Visibility = ViewStates.Gone;
+                _btnSend.Visibility = ViewStates.Gone;
             });
         }
 
@@ -179,6 +186,11 @@ namespace com.lormenia.panelapp.fragments
         private void OnHomeClicked(object sender, EventArgs e)
         {
             MessageHub.Open.SendMessage(AndroidMessageFactory.CreateNavigationBarLoadWebViewUrl(), MessageDeliverFailAction.Discard, typeof(ConsoleWebViewFragment));
+        }
+
+        private void OnSendClicked(object sender, EventArgs e)
+        {
+            MessageHub.Open.SendMessage(AndroidMessageFactory.CreateNavigationBarSendDeviceLog(), MessageDeliverFailAction.Discard, typeof(ConsoleDeviceLogFragment));
         }
 
         private void OnBackClicked(object sender, EventArgs e)

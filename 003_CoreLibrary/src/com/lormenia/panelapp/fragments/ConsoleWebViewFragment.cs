@@ -18,6 +18,7 @@ using CoreLibrary.Geofencing;
 using CoreLibrary.Sychronization;
 using CoreLibrary.Sychronization.Task;
 using System;
+using Message = CoreLibrary.App.MessageSystem.Message;
 using System.Collections.Generic;
 using Task = System.Threading.Tasks.Task;
 
@@ -47,6 +48,7 @@ namespace com.lormenia.panelapp.fragments
             Presenter.ScriptFunctionIsSurveyInProgress += OnScriptFunctionIsSurveyInProgress;
             Presenter.SendLogFail += OnSendLogFail;
             Presenter.ActivationFinished += OnActivationFinished;
+            Presenter.CheckForBluetooth += OnCheckForBluetooth;
         }
 
         protected override void InitContentView(View rootView, LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -93,6 +95,11 @@ namespace com.lormenia.panelapp.fragments
         {
             PanelMobile.Instance.GetService<ILocationManager>().StartGeofences();
             PanelMobile.Instance.GetService<ILocationManager>().StartGpsUpdates();
+            PanelMobile.Instance.GetService<ISyncTaskService>().AddSyncTask(new DownloadLocationsAndActionsTask
+            {
+                PanelId = PanelMobile.Instance.GetService<PanelServerManager>().GetPanelId(),
+                ShowCheckForBluetooth = true
+            });
         }
 
         public override void OnPause()
@@ -104,6 +111,7 @@ namespace com.lormenia.panelapp.fragments
         {
             base.OnResume();
             AnimationFactory.IsMenuShown = true;
+            RequestPermissions(new[] { "android.permission.ACCESS_FINE_LOCATION", "android.permission.ACCESS_COARSE_LOCATION" }, 0);
             Presenter.ShowSurveyLaunchModal(items =>
                                             {
 
@@ -126,6 +134,9 @@ namespace com.lormenia.panelapp.fragments
 
             foreach (var p in grantResults)
                 haveAllPermissions = haveAllPermissions && p == Android.Content.PM.Permission.Granted;
+
+            if (haveAllPermissions)
+                startLocationManagerUpdates();
         }
 
         public void ProcessMessage(Message param)
@@ -157,10 +168,14 @@ namespace com.lormenia.panelapp.fragments
         private void OnScriptFunctionIsSurveyInProgress(object sender,
                                                         PanelPortalWebPresenter.IsSurveyInProgressEventArgs e)
         {
-            PostUi(() =>
+            // The presenter reads the URL when this handler returns: read it on the UI thread and wait for it.
+            var urlRead = new System.Threading.ManualResetEventSlim();
+            Activity.RunOnUiThread(() =>
                    {
                        e.CurrentUrl = _currentWebView.Url;
+                       urlRead.Set();
                    });
+            urlRead.Wait();
         }
 
         private void OnScriptFunctionShowModalReceived(object sender,
@@ -212,7 +227,7 @@ namespace com.lormenia.panelapp.fragments
                 var dialog = new LaunchSurveyDialogFragment(item, this);
                 dialog.ProceedClicked += OnLaunchSurveyDialogProceedClicked;
 
-                viewsToBatch.Add(new AlertTrackItem(dialog, item.InvokeMethod == SurveyInvokeMethod.Push ? AlertTrackType.Campaign : AlertTrackType.Geofence));
+                viewsToBatch.Add(new AlertTrackItem(dialog, item.InvokeMethod == SurveyInvokeMethod.Push ? AlertTrackType.Push : AlertTrackType.Triggering));
             }
 
             PanelMobile.Instance.GetService<AlertBatchService>().BatchAlert(viewsToBatch);

@@ -1,0 +1,202 @@
+// Stand-in for the Android platform: Android.Content (Context, Intent, broadcasts, dialogs' interface),
+// Android.Content.PM (package manager, permissions) and Android.Content.Res (resources, configuration, assets).
+// Assets are the app's Assets/ folder beside its assembly; FilesDir is a folder of this run.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.OS;
+using StandIn;
+
+namespace Android.Content
+{
+    public abstract class Context : Java.Lang.Object
+    {
+        public const string ConnectivityService = "connectivity";
+        public const string LocationService = "location";
+        public const string WifiService = "wifi";
+        public const string TelephonyService = "phone";
+        public const string LayoutInflaterService = "layout_inflater";
+        public const string NotificationService = "notification";
+        public const string JobSchedulerService = "jobscheduler";
+        public const string BluetoothService = "bluetooth";
+        public const string InputMethodService = "input_method";
+
+        public virtual Context ApplicationContext => Phone.App;
+        public string PackageName => Phone.Package;
+        public Android.Content.PM.PackageManager PackageManager { get; } = new Android.Content.PM.PackageManager();
+        public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
+        public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+        public Java.IO.File FilesDir => Dir("files");
+
+        private static Java.IO.File Dir(string name)
+        {
+            var f = new Java.IO.File(Path.Combine(Phone.DataDir, name));
+            f.Mkdirs();
+            return f;
+        }
+
+        public virtual Java.Lang.Object GetSystemService(string name) => Phone.SystemService(name, this);
+        public virtual void StartActivity(Intent intent) => Phone.StartActivity(intent, null, -1);
+        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { Phone.Receivers.Add((receiver, filter)); return null; }
+        public void UnregisterReceiver(BroadcastReceiver receiver) => Phone.Receivers.RemoveAll(r => r.Item1 == receiver);
+        public Android.Content.PM.Permission CheckSelfPermission(string permission) => Phone.CheckPermission(permission);
+    }
+
+    public class ContextWrapper : Context { }
+
+    public sealed class ContentResolver : Java.Lang.Object { }
+
+    [Flags]
+    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, ClearTask = 0x8000, NoHistory = 0x40000000 }
+
+    public sealed class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(Context context, Java.Lang.Class cls) { PackageName = Phone.Package; ClassName = cls.Name; }
+        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
+        public string PackageName { get; }
+        public string ClassName { get; }
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
+        public const string CategoryOpenable = "android.intent.category.OPENABLE";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+
+        internal Bundle ExtrasBundle = new Bundle();
+        internal readonly List<string> Categories = new List<string>();
+
+        public Intent() { }
+        public Intent(string action) { Action = action; }
+        public Intent(Context context, Type type) { Component = new ComponentName(context, Java.Lang.Class.FromType(type)); }
+        public Intent(Intent other)
+        {
+            Action = other.Action; Data = other.Data; Type = other.Type; Component = other.Component; Flags = other.Flags;
+            ExtrasBundle = new Bundle(other.ExtrasBundle); Categories.AddRange(other.Categories);
+        }
+
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        public string Type { get; set; }
+        public ComponentName Component { get; set; }
+        public ActivityFlags Flags { get; set; }
+        public Bundle Extras => ExtrasBundle;
+
+        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+        public Intent PutExtra(string name, string value) { ExtrasBundle.Values[name] = value; return this; }
+        public Intent PutExtra(string name, int value) { ExtrasBundle.Values[name] = value; return this; }
+        public Intent PutExtra(string name, bool value) { ExtrasBundle.Values[name] = value; return this; }
+        public string GetStringExtra(string name) => ExtrasBundle.GetString(name);
+        public int GetIntExtra(string name, int defaultValue) => ExtrasBundle.GetInt(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => ExtrasBundle.GetBoolean(name, defaultValue);
+
+        public static Intent CreateChooser(Intent target, string title)
+        {
+            var chooser = new Intent(ActionChooser);
+            chooser.ExtrasBundle.Values[ExtraIntent] = target;
+            return chooser;
+        }
+
+        // Android's filterEquals: the parts that identify an intent (not its extras).
+        internal string Key => $"{Action}|{Data}|{Type}|{Component?.ClassName}|{string.Join(",", Categories)}";
+    }
+
+    public class IntentFilter : Java.Lang.Object
+    {
+        internal readonly List<string> Actions = new List<string>();
+        public IntentFilter() { }
+        public IntentFilter(string action) { Actions.Add(action); }
+        public void AddAction(string action) => Actions.Add(action);
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public bool Enabled { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    public interface IDialogInterface
+    {
+        void Cancel();
+        void Dismiss();
+    }
+
+    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which) { Which = which; }
+        public int Which { get; }
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum Permission { Granted = 0, Denied = -1 }
+
+    [Flags]
+    public enum PackageInfoFlags { Activities = 1 }
+
+    public sealed class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName { get; internal set; }
+        public string VersionName { get; internal set; }
+        public int VersionCode { get; internal set; }
+    }
+
+    public class PackageManager : Java.Lang.Object
+    {
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            return packageName != Phone.Package ? null : new PackageInfo { PackageName = Phone.Package, VersionName = Phone.VersionName, VersionCode = Phone.VersionCode };
+        }
+
+        public bool HasSystemFeature(string name) => Phone.Features.Contains(name);
+    }
+}
+
+namespace Android.Content.Res
+{
+    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
+
+    public sealed class Configuration : Java.Lang.Object
+    {
+        public Java.Util.Locale Locale => Java.Util.Locale.Default;
+        public Orientation Orientation => Orientation.Portrait;
+        public int SmallestScreenWidthDp => 360;
+    }
+
+    public sealed class Resources : Java.Lang.Object
+    {
+        public Configuration Configuration { get; } = new Configuration();
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+    }
+
+    public sealed class AssetManager : Java.Lang.Object
+    {
+        public Stream Open(string fileName) => File.OpenRead(Path.Combine(Phone.AppDir, "Assets", fileName));
+    }
+}
+
+namespace Android.Util
+{
+    // The stand-in phone's screen: density 1 (mdpi).
+    public sealed class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density => 1f;
+    }
+}
