@@ -80,11 +80,14 @@ namespace PanelApp.Tests.Core
             Assert.True(CorePlatform.WaitFor(() => Stored("entered") == "Shop"));
 
             Seed("dataStore.set('entered', location.getLabel());");
+            _platform.LocationManager.Exit(2);
             _platform.LocationManager.Enter(1);
             _platform.LocationManager.Exit(1);
-            System.Threading.Thread.Sleep(600);
+            var triggers = new LocationTriggerDataManager();
+            Assert.True(CorePlatform.WaitFor(() => triggers.GetLocationTrigger(2).TriggerIgnored));
             Assert.Null(Stored("entered"));
-            Assert.Null(Stored("exit"));
+            Assert.Equal("Beacon", Stored("exit"));
+            Assert.False(triggers.GetLocationTrigger(1).TriggerIgnored);
         }
 
         [Fact]

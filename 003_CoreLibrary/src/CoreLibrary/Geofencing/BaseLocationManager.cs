@@ -159,11 +159,12 @@ namespace CoreLibrary.Geofencing
         {
             var location = locationDataContainer.Location;
             var ignored = false;
+            LocationTriggerHistory trigger = null;
             //check to see if that is the last trigger for this location
             if (new LocationTriggerDataManager().ValidateLastLocationTriggerIsOlder(location.LocationId, TimeToWaitForLocationTriggerMillis))
             {
                 EventLogger.AppInfo($"{logString}: script will fire in {TimeToWaitForLocationTriggerMillis}ms", location);
-                DelayedActionOnBackgroundThread(TimeToWaitForLocationTriggerMillis, () => OnTriggerTimerElapsed(locationDataContainer, logString));
+                DelayedActionOnBackgroundThread(TimeToWaitForLocationTriggerMillis, () => OnTriggerTimerElapsed(locationDataContainer, logString, trigger));
             }
             else
             {
@@ -171,7 +172,7 @@ namespace CoreLibrary.Geofencing
                 EventLogger.AppInfo($"{logString}: ignored as location already triggered in last {TimeToWaitForLocationTriggerMillis}ms", location);
             }
 
-            new LocationTriggerDataManager().InsertLocationTrigger(new LocationTriggerHistory()
+            new LocationTriggerDataManager().InsertLocationTrigger(trigger = new LocationTriggerHistory()
             {
                 LocationId = locationDataContainer.Location.LocationId,
                 TriggerType = locationDataContainer.LocationTriggerType,
@@ -180,7 +181,7 @@ namespace CoreLibrary.Geofencing
             });
         }
 
-        private void OnTriggerTimerElapsed(LocationDataContainer locationDataContainer, string logString)
+        private void OnTriggerTimerElapsed(LocationDataContainer locationDataContainer, string logString, LocationTriggerHistory trigger)
         {
             if (new LocationTriggerDataManager().ValidateIsLastTriggerDateForLocation(locationDataContainer.Location.LocationId, locationDataContainer.Created))
             {
@@ -207,7 +208,7 @@ namespace CoreLibrary.Geofencing
             {
                 //trigger has been update for location, it should not execute as it denotes that the user is not in the location
                 EventLogger.AppInfo($"{logString}: ignored as location already triggered in last {TimeToWaitForLocationTriggerMillis}ms of initial trigger", locationDataContainer.Location);
-                new LocationTriggerDataManager().UpdateLocationTriggerIgnored(locationDataContainer.Location.LocationId, true);
+                new LocationTriggerDataManager().UpdateLocationTriggerIgnored(trigger.LocationTriggerId, true);
             }
         }
 
