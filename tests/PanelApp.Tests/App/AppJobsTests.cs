@@ -110,18 +110,19 @@ namespace PanelApp.Tests.App
         }
 
         [Fact]
-        public void ConsoleActivatesOnLaunchForABrandWithoutServerSelectionAndOffersTryAgain()
+        public void LauncherActivatesAtOnceForABrandWithoutServerSelectionAndOffersTryAgain()
         {
             var brand = ConfigService.Brand;
             brand.VisibilityServerInit = false;
             brand.ServerPanelId = AppPhone.PanelId;
+            brand.ServerPortalCode = "pc7";
             brand.ServerUrl = "https://localhost:1";
             try
             {
                 new AppPrefDataManager().SetPref("appprefkeys_isconnectedonce", bool.FalseString);
                 _phone.WithoutStandInNetwork(() =>
                 {
-                    _phone.Open(typeof(ConsoleActivity));
+                    _phone.Open(typeof(InitActivity), typeof(ConsoleActivity));
                     var failed = _phone.ShowUntil("Button btn_activate_try_again \"Try Again?\"");
                     Assert.Contains("TextView txt_error_message \"Unable to reach the Site provided.\"", failed);
                     Assert.DoesNotContain("web web_view", failed);
@@ -129,13 +130,18 @@ namespace PanelApp.Tests.App
 
                 brand.ServerUrl = "https://rest.demo.example";
                 _phone.Do("tap btn_activate_try_again");
-                var screen = _phone.ShowUntil("web web_view: https://rest.demo.example/communities/default.aspx?p=p0000000000");
-                Assert.DoesNotContain("btn_activate_try_again", screen);
-                Assert.Equal(bool.TrueString, new AppPrefDataManager().GetPref("appprefkeys_isconnectedonce").Value);
+                const string portal = "web web_view: https://rest.demo.example/communities/default.aspx?p=p0000000000&pc=pc7";
+                Assert.DoesNotContain("btn_activate_try_again", _phone.ShowUntil(portal));
+
+                var activations = _phone.Served("/activation");
+                _phone.Open(typeof(InitActivity), typeof(ConsoleActivity));
+                _phone.ShowUntil(portal);
+                Assert.Equal(activations, _phone.Served("/activation"));
             }
             finally
             {
                 brand.VisibilityServerInit = true;
+                brand.ServerPortalCode = null;
             }
         }
 

@@ -95,8 +95,8 @@ namespace PanelApp.Tests.App
 
         public int Served(string path) => Server.Served.ToList().Count(s => s.Contains(path));
 
-        /// <summary>Closes the activity shown, then starts the given one, as a launch from the home screen would.</summary>
-        public string Open(Type activity)
+        /// <summary>Closes the activity shown, then starts the given one, as a launch from the home screen would, until the expected one shows.</summary>
+        public string Open(Type activity, Type expected = null)
         {
             Do("open");
             while (Host.Execute("show").Contains("dialog:"))
@@ -106,7 +106,7 @@ namespace PanelApp.Tests.App
             Phone.Run(() => Phone.Top?.Finish());
             Do("wait 0.1");
             Phone.Run(() => Phone.App.StartActivity(new Intent(Phone.App, activity)));
-            return ShowUntil("activity: " + activity.FullName);
+            return ShowUntil("activity: " + (expected ?? activity).FullName);
         }
 
         /// <summary>The console of a device activated against the stand-in, as after Next on the portal selection.</summary>

@@ -24,6 +24,12 @@ namespace com.lormenia.panelapp.activities
         {
             base.OnCreate(bundle);
 
+            if (!ConfigService.Brand.VisibilityServerInit)
+            {
+                AndroidUtils.StartNewActivity(this, typeof(ConsoleActivity), true);
+                return;
+            }
+
             AndroidUtils.HideTitleBar(this);
             SetContentView(Resource.Layout.InitActivityType);
 
