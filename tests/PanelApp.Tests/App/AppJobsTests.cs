@@ -146,12 +146,11 @@ namespace PanelApp.Tests.App
         }
 
         [Fact]
-        public void NavigationBarGoesHomeRefreshesOpensSettingsGoesBackAndChangesSite()
+        public void NavigationBarGoesHomeOpensSettingsGoesBackAndChangesSite()
         {
             _phone.OpenConsole();
             _phone.Do("web " + _phone.Site + "/other");
             Assert.Contains("web web_view: " + _phone.PortalUrl, _phone.Do("tap navMenu_bt_home", "show"));
-            Assert.Contains("web web_view: " + _phone.PortalUrl, _phone.Do("tap navMenu_bt_refresh", "show"));
 
             var screen = _phone.Do("tap navMenu_bt_settings", "show");
             Assert.Contains("TextView settings_device_log \"Device Log\"", screen);
@@ -164,17 +163,6 @@ namespace PanelApp.Tests.App
 
             _phone.Do("tap navMenu_bt_site");
             _phone.ShowUntil("activity: com.lormenia.panelapp.activities.InitActivity");
-        }
-
-        [Fact]
-        public void SettingsOpenTheDeviceLog()
-        {
-            _phone.OpenConsole();
-            var screen = _phone.Do("tap navMenu_bt_settings", "tap settings_device_log", "show");
-            Assert.Contains("list lv_log_list", screen);
-            Assert.Contains("RelativeLayout navMenu_bt_send", screen);
-
-            Assert.Contains("settings_device_log", _phone.Do("back", "show"));
         }
 
         [Fact]

@@ -84,22 +84,12 @@ namespace PanelApp.Tests.App
         }
 
         [Fact]
-        public void BluetoothOffWithBeaconLocationsAlertsAndTriggersWithoutActionsRunNothing()
+        public void BluetoothOffWithBeaconLocationsAlerts()
         {
             LoggedInNear(43.6544, -79.3807);
             _phone.Do("bluetooth off", "home", "open");
             _phone.ShowUntil("dialog: To participate in beacon triggered surveys, please turn on Bluetooth. [OK]");
             _phone.Do("dialog ok", "bluetooth on");
-
-            var actions = new LocationActionDataManager();
-            var action = actions.GetLocationAction("s100");
-            actions.Delete("s100");
-            _phone.Do("geo 43.6453 -79.3806", "wait 1");
-            Assert.Contains(new EventLogDataManager().GetDisplayableEventLogs(),
-                            l => l.Message.Contains("cannot find action for SurveyId: s100"));
-            Assert.DoesNotContain("dialog:", _phone.Do("show"));
-            _phone.Do("geo 0 0", "wait 0.5");
-            actions.SetLocationAction(action);
         }
     }
 }

@@ -158,13 +158,8 @@ namespace PanelApp.Tests.Core
         public override void StartGpsUpdates() { }
         public override void StopGpsUpdates() { }
 
-        public override double DistanceBetweenCoordinates(double latitude1, double longitude1, double latitude2, double longitude2)
-        {
-            double Rad(double d) => d * Math.PI / 180;
-            var a = Math.Pow(Math.Sin(Rad(latitude2 - latitude1) / 2), 2) +
-                    Math.Cos(Rad(latitude1)) * Math.Cos(Rad(latitude2)) * Math.Pow(Math.Sin(Rad(longitude2 - longitude1) / 2), 2);
-            return 6371000 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
-        }
+        public override double DistanceBetweenCoordinates(double latitude1, double longitude1, double latitude2, double longitude2) =>
+            PanelServerStandIn.StandInServer.GreatCircleDistance(latitude1, longitude1, latitude2, longitude2);
 
         protected override void DelayedActionOnBackgroundThread(int delay, Action action) =>
             System.Threading.Tasks.Task.Delay((int)(delay * DelayScale)).ContinueWith(_ => action());

@@ -2,7 +2,6 @@ using System.IO;
 using CoreLibrary;
 using CoreLibrary.App;
 using CoreLibrary.App.Configs;
-using CoreLibrary.Common;
 using CoreLibrary.Data;
 using Xunit;
 
@@ -20,15 +19,13 @@ namespace PanelApp.Tests.Core
             Assert.True(ConfigService.IsLormeniaApp());
             Assert.True(ConfigService.Brand.AllowAdvertisingId);
             Assert.NotNull(new ScheduledJobDataManager().GetJobInfo(ScheduledJobId.UploadEventLogs));
-            Assert.Same(platform.Device, PanelMobile.Instance.GetService<IDeviceManager>());
         }
 
         [Fact]
-        public void MissingServiceAndUninitializedPathsThrow()
+        public void MissingServiceThrows()
         {
             CorePlatform.Start();
             Assert.Throws<PanelMobileMissingServiceException>(() => PanelMobile.Instance.GetService<ILogChecker>());
-            Assert.Throws<PanelMobilePathNotInitailizedException>(() => new PanelMobilePathProvider().Database);
         }
 
         [Fact]

@@ -20,12 +20,15 @@ namespace PanelApp.Tests.Core
         public class RecordingTask : BaseSyncTask
         {
             public static readonly List<string> Ran = new List<string>();
+            /// <summary>The queue's statuses as the last task to run saw them.</summary>
+            public static string Statuses;
             public string Name { get; set; }
             public SyncConnectionFilter Filter { get; set; }
             public override SyncConnectionFilter ConnectionFilter => Filter;
             protected override void ProcessSync()
             {
                 lock (Ran) Ran.Add(Name);
+                Statuses = string.Join(",", new SyncTaskInfoDataManager().GetSyncTaskInfos().Select(i => i.Status));
                 if (Name == "fail") throw new InvalidOperationException("fail");
             }
         }
@@ -48,7 +51,8 @@ namespace PanelApp.Tests.Core
                 CorePlatform.OutsideTestContext(sync.Start);
                 Assert.True(CorePlatform.WaitFor(() => RecordingTask.Ran.Count == 3 && !infos.HasSyncTask(SyncTaskStatus.Ready)));
                 Assert.Equal(new[] { "a", "fail", "b" }, RecordingTask.Ran);
-                Assert.Equal(SyncTaskStatus.Errored, infos.GetSyncTaskInfo(failing)?.Status ?? SyncTaskStatus.Errored);
+                Assert.Equal("Finished,Errored,Finished,Progress", RecordingTask.Statuses);
+                Assert.Null(infos.GetSyncTaskInfo(failing));
 
                 platform.Device.ConnectionStatus = new ConnectionInfo { IsOnline = false };
                 sync.AddSyncTask(new RecordingTask { Name = "offline" });
