@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Serves the panel-server stand-in (stubs/PanelServer, the panel REST and event-log servers) for a run of the app:
 # maps rest.demo.example and rest.euro.example to 127.0.0.1 in /etc/hosts when missing and serves on port 443
-# (runs are as root). Arguments go on to the server (--data FILE, --pem FILE, --port N); see /work/notes or README.
+# (runs are as root). Arguments go on to the server (--data FILE, --pem FILE, --port N); see README.md.
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 for host in rest.demo.example rest.euro.example; do

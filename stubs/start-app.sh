@@ -1,14 +1,14 @@
 #!/usr/bin/env bash
 # Starts the app as a user would on a phone: the panel-server stand-in (stubs/serve-hosts.sh: port 443, /etc/hosts, as root)
 # and then the app on the Android stand-in host (stubs/Host), with the stand-in's certificate trusted (SSL_CERT_FILE).
-# Commands one a line on standard input (shared/ANDROID-HOST.md: show, tap ID, type ID TEXT, back, ...);
-# the screen on standard output; the server's requests and the app's log on standard error.
+# Commands one a line on standard input (README.md lists them under stubs/Host: show, tap ID, type ID TEXT, back, ...);
+# the screen on standard output; on standard error build errors, serve-hosts.sh's messages, the server's start line
+# and its requests, the stand-in's log lines (Android.Util.Log) and the stack traces of failed commands and crashes.
 # Arguments go on to the host (--data DIR keeps the app's data between runs).
 set -euo pipefail
 stubs="$(cd "$(dirname "$0")" && pwd)"
 pem=/tmp/panel-server-stand-in.pem
 dotnet build "$stubs/Host/Host.csproj" -nologo -v quiet -clp:ErrorsOnly >&2
-dotnet build "$stubs/PanelServer/PanelServer.csproj" -nologo -v quiet -clp:ErrorsOnly >&2
 rm -f "$pem"
 "$stubs/serve-hosts.sh" --pem "$pem" >&2 &
 server=$!

@@ -40,7 +40,6 @@ namespace Android.App
         public override Context ApplicationContext => this;
         public virtual void OnCreate() { }
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Phone.Lifecycle.Add(callback);
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Phone.Lifecycle.Remove(callback);
 
         public interface IActivityLifecycleCallbacks
         {
@@ -76,7 +75,6 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data) { }
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults) { }
         public virtual void OnBackPressed() { if (!FragmentManager.PopBackStackImmediate()) Finish(); }
 
         public void SetContentView(int layoutResId) => ContentView = LayoutInflater.Inflate(layoutResId, null, false);
@@ -91,8 +89,6 @@ namespace Android.App
 
         public override void StartActivity(Intent intent) => Phone.StartActivity(intent, this, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => Phone.StartActivity(intent, this, requestCode);
-        public void RequestPermissions(string[] permissions, int requestCode) =>
-            Phone.RequestPermissions(permissions, (p, g) => OnRequestPermissionsResult(requestCode, p, g));
 
         public void Finish()
         {
@@ -448,7 +444,7 @@ namespace Android.App
         internal override bool Press(DialogButtonType which)
         {
             if (!Buttons.TryGetValue(which, out var b)) return false;
-            b.handler?.Invoke(this, new DialogClickEventArgs((int)which));
+            b.handler?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
             return true;
         }
@@ -480,10 +476,9 @@ namespace Android.App
 
     public sealed class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; }
         public string Id { get; }
         public string Name { get; }
-        public NotificationImportance Importance { get; }
     }
 
     public class Notification : Java.Lang.Object
@@ -527,8 +522,6 @@ namespace Android.App
             }
             Phone.Print($"notification posted: {notification.Title}: {notification.Text}");
         }
-
-        public void Cancel(int id) { lock (Shown) Shown.RemoveAll(s => s.id == id); }
     }
 
     [Flags]
@@ -537,11 +530,10 @@ namespace Android.App
     public sealed class PendingIntent : Java.Lang.Object
     {
         private static readonly Dictionary<string, PendingIntent> All = new Dictionary<string, PendingIntent>();
-        private readonly string _key;
         private readonly bool _activity;
         internal Intent Intent;
 
-        private PendingIntent(string key, bool activity, Intent intent) { _key = key; _activity = activity; Intent = intent; }
+        private PendingIntent(bool activity, Intent intent) { _activity = activity; Intent = intent; }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(true, requestCode, intent, flags);
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(false, requestCode, intent, flags);
@@ -557,11 +549,10 @@ namespace Android.App
                     if (flags.HasFlag(PendingIntentFlags.UpdateCurrent)) existing.Intent = new Intent(intent);
                     return existing;
                 }
-                return All[key] = new PendingIntent(key, activity, new Intent(intent));
+                return All[key] = new PendingIntent(activity, new Intent(intent));
             }
         }
 
-        public void Cancel() { lock (All) All.Remove(_key); }
         public void Send() => Send(null, Result.Ok, null);
 
         public void Send(Context context, [Android.Runtime.GeneratedEnum] Result code, Intent fillIn)
@@ -587,7 +578,6 @@ namespace Android.App.Job
         public override IBinder OnBind(Intent intent) => null;
         public abstract bool OnStartJob(JobParameters @params);
         public abstract bool OnStopJob(JobParameters @params);
-        public void JobFinished(JobParameters @params, bool wantsReschedule) => Phone.Post(OnDestroy);
     }
 
     public sealed class JobInfo : Java.Lang.Object
@@ -607,17 +597,12 @@ namespace Android.App.Job
     public sealed class JobScheduler : Java.Lang.Object
     {
         public const int ResultFailure = 0, ResultSuccess = 1;
-        internal readonly List<JobInfo> Jobs = new List<JobInfo>();
         internal JobScheduler() { }
-
-        public void Cancel(int jobId) => Jobs.RemoveAll(j => j.Id == jobId);
 
         public int Schedule(JobInfo job)
         {
             var type = Phone.FindType(job.Service.ClassName);
             if (type == null || !typeof(JobService).IsAssignableFrom(type)) return ResultFailure;
-            Jobs.RemoveAll(j => j.Id == job.Id);
-            Jobs.Add(job);
             Phone.Post(() =>
             {
                 var service = (JobService)Activator.CreateInstance(type);

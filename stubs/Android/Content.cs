@@ -18,7 +18,6 @@ namespace Android.Content
         public const string LayoutInflaterService = "layout_inflater";
         public const string NotificationService = "notification";
         public const string JobSchedulerService = "jobscheduler";
-        public const string BluetoothService = "bluetooth";
         public const string InputMethodService = "input_method";
 
         public virtual Context ApplicationContext => Phone.App;
@@ -38,9 +37,6 @@ namespace Android.Content
 
         public virtual Java.Lang.Object GetSystemService(string name) => Phone.SystemService(name, this);
         public virtual void StartActivity(Intent intent) => Phone.StartActivity(intent, null, -1);
-        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { Phone.Receivers.Add((receiver, filter)); return null; }
-        public void UnregisterReceiver(BroadcastReceiver receiver) => Phone.Receivers.RemoveAll(r => r.Item1 == receiver);
-        public Android.Content.PM.Permission CheckSelfPermission(string permission) => Phone.CheckPermission(permission);
     }
 
     public class ContextWrapper : Context { }
@@ -48,7 +44,7 @@ namespace Android.Content
     public sealed class ContentResolver : Java.Lang.Object { }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, ClearTask = 0x8000, NoHistory = 0x40000000 }
+    public enum ActivityFlags { NewTask = 0x10000000, SingleTop = 0x20000000, NoHistory = 0x40000000 }
 
     public sealed class ComponentName : Java.Lang.Object
     {
@@ -93,7 +89,6 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { ExtrasBundle.Values[name] = value; return this; }
         public Intent PutExtra(string name, int value) { ExtrasBundle.Values[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { ExtrasBundle.Values[name] = value; return this; }
-        public string GetStringExtra(string name) => ExtrasBundle.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => ExtrasBundle.GetInt(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => ExtrasBundle.GetBoolean(name, defaultValue);
 
@@ -108,14 +103,6 @@ namespace Android.Content
         internal string Key => $"{Action}|{Data}|{Type}|{Component?.ClassName}|{string.Join(",", Categories)}";
     }
 
-    public class IntentFilter : Java.Lang.Object
-    {
-        internal readonly List<string> Actions = new List<string>();
-        public IntentFilter() { }
-        public IntentFilter(string action) { Actions.Add(action); }
-        public void AddAction(string action) => Actions.Add(action);
-    }
-
     public abstract class BroadcastReceiver : Java.Lang.Object
     {
         public abstract void OnReceive(Context context, Intent intent);
@@ -125,8 +112,6 @@ namespace Android.Content
     public sealed class BroadcastReceiverAttribute : Attribute
     {
         public string Name { get; set; }
-        public bool Enabled { get; set; }
-        public bool Exported { get; set; }
     }
 
     public interface IDialogInterface
@@ -137,11 +122,7 @@ namespace Android.Content
 
     public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 }
 
 namespace Android.Content.PM

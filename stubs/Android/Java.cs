@@ -134,7 +134,6 @@ namespace Android.Util
             Console.Error.WriteLine($"{DateTime.Now:HH:mm:ss.fff} {level}/{tag}: {msg}");
             return msg?.Length ?? 0;
         }
-        public static int Debug(string tag, string msg) => Write("D", tag, msg);
         public static int Info(string tag, string msg) => Write("I", tag, msg);
         public static int Warn(string tag, string msg) => Write("W", tag, msg);
         public static int Error(string tag, string msg) => Write("E", tag, msg);
@@ -182,9 +181,8 @@ namespace Google.Ads.Identifier
         public sealed class Info
         {
             public string Id { get; internal set; }
-            public bool IsLimitAdTrackingEnabled { get; internal set; }
         }
 
-        public static Info GetAdvertisingIdInfo(Android.Content.Context context) => new Info { Id = null, IsLimitAdTrackingEnabled = true };
+        public static Info GetAdvertisingIdInfo(Android.Content.Context context) => new Info { Id = null };
     }
 }

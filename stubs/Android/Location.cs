@@ -40,7 +40,6 @@ namespace Android.Locations
     public sealed class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
-        public const string NetworkProvider = "network";
         public const string KeyProximityEntering = "entering";
 
         private sealed class Alert { public double Lat, Lng; public float Radius; public long Expires; public PendingIntent Intent; public bool? Inside; }
@@ -50,7 +49,7 @@ namespace Android.Locations
         internal Location LastFix;
         internal LocationManager() { }
 
-        public bool IsProviderEnabled(string provider) => provider == GpsProvider || provider == NetworkProvider;
+        public bool IsProviderEnabled(string provider) => provider == GpsProvider;
 
         public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
         {
@@ -103,18 +102,6 @@ namespace Android.Locations
 
 namespace Android.Bluetooth
 {
-    public sealed class BluetoothDevice : Java.Lang.Object
-    {
-        internal BluetoothDevice(string address) { Address = address; }
-        public string Address { get; }
-    }
-
-    public sealed class BluetoothManager : Java.Lang.Object
-    {
-        internal BluetoothManager() { }
-        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
-    }
-
     public sealed class BluetoothAdapter : Java.Lang.Object
     {
         private readonly LE.BluetoothLeScanner _scanner = new LE.BluetoothLeScanner();
@@ -139,7 +126,6 @@ namespace Android.Bluetooth.LE
 {
     [Flags]
     public enum ScanCallbackType { AllMatches = 1, FirstMatch = 2, MatchLost = 4 }
-    public enum ScanMode { Opportunistic = -1, LowPower = 0, Balanced = 1, LowLatency = 2 }
 
     public sealed class ScanRecord : Java.Lang.Object
     {
@@ -151,10 +137,8 @@ namespace Android.Bluetooth.LE
 
     public sealed class ScanResult : Java.Lang.Object
     {
-        internal ScanResult(BluetoothDevice device, ScanRecord record, int rssi) { Device = device; ScanRecord = record; Rssi = rssi; }
-        public BluetoothDevice Device { get; }
+        internal ScanResult(ScanRecord record) { ScanRecord = record; }
         public ScanRecord ScanRecord { get; }
-        public int Rssi { get; }
     }
 
     public abstract class ScanCallback : Java.Lang.Object
@@ -202,7 +186,6 @@ namespace Android.Bluetooth.LE
         {
             private readonly ScanSettings _settings = new ScanSettings();
             public Builder SetCallbackType(ScanCallbackType callbackType) { _settings.CallbackType = callbackType; return this; }
-            public Builder SetScanMode(ScanMode scanMode) => this;
             public ScanSettings Build() => _settings;
         }
     }
@@ -244,8 +227,7 @@ namespace Android.Bluetooth.LE
             if (inRange ? !scan.Seen.Add(beacon) : !scan.Seen.Remove(beacon)) return;
             var type = inRange ? (scan.Settings.CallbackType.HasFlag(ScanCallbackType.FirstMatch) ? ScanCallbackType.FirstMatch : ScanCallbackType.AllMatches) : ScanCallbackType.MatchLost;
             if (!scan.Settings.CallbackType.HasFlag(type)) return;
-            var address = string.Join(":", data.Skip(16).Take(6).Select(b => b.ToString("X2")));
-            var result = new ScanResult(new BluetoothDevice(address), new ScanRecord(0x004C, data), -60);
+            var result = new ScanResult(new ScanRecord(0x004C, data));
             Phone.Post(() => scan.Callback.OnScanResult(type, result));
         }
 

@@ -22,14 +22,11 @@ namespace StandIn
     public static class Phone
     {
         public const string AndroidNs = "http://schemas.android.com/apk/res/android";
-        private static readonly string[] Dangerous = { "LOCATION", "CAMERA", "EXTERNAL_STORAGE", "READ_PHONE_STATE", "BLUETOOTH_SCAN", "BLUETOOTH_CONNECT", "RECORD_AUDIO" };
         private static Handler _ui;
-        private static Dictionary<string, string> _strings;
         private static readonly Dictionary<string, Dictionary<int, string>> Names = new Dictionary<string, Dictionary<int, string>>();
-        private static readonly HashSet<string> Granted = new HashSet<string>();
         private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>();
 
-        public static string AppDir { get; private set; } = AppContext.BaseDirectory;
+        public static string AppDir { get; } = AppContext.BaseDirectory;
         public static string DataDir { get; private set; } = Path.Combine(Path.GetTempPath(), "phone-" + Environment.ProcessId);
         public static string Package { get; private set; }
         public static string VersionName { get; private set; }
@@ -50,7 +47,6 @@ namespace StandIn
         public static bool Foreground { get; private set; } = true;
         public static Activity Top => Stack.LastOrDefault(a => !a.IsFinishing);
         internal static readonly List<Application.IActivityLifecycleCallbacks> Lifecycle = new List<Application.IActivityLifecycleCallbacks>();
-        internal static readonly List<(BroadcastReceiver, IntentFilter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
         internal static View Focused;
         internal static bool KeyboardShown;
 
@@ -60,7 +56,6 @@ namespace StandIn
         private static readonly Android.App.Job.JobScheduler Jobs = new Android.App.Job.JobScheduler();
         private static readonly Android.Net.Wifi.WifiManager Wifi = new Android.Net.Wifi.WifiManager();
         private static readonly Android.Telephony.TelephonyManager Telephony = new Android.Telephony.TelephonyManager();
-        private static readonly Android.Bluetooth.BluetoothManager Bluetooth = new Android.Bluetooth.BluetoothManager();
         private static readonly Android.Views.InputMethods.InputMethodManager Keyboard = new Android.Views.InputMethods.InputMethodManager();
 
         // ---- the main thread ----
@@ -95,9 +90,8 @@ namespace StandIn
         // ---- the app: manifest, classes, resources ----
 
         /// <summary>Installs the app from its output folder (manifest, resources, assets), creates its Application and starts the launcher.</summary>
-        public static void Boot(string appDir = null, string dataDir = null)
+        public static void Boot(string dataDir = null)
         {
-            AppDir = appDir ?? AppDir;
             DataDir = dataDir ?? DataDir;
             Directory.CreateDirectory(DataDir);
             var manifest = XDocument.Load(Path.Combine(AppDir, "Properties", "AndroidManifest.xml")).Root;
@@ -202,20 +196,6 @@ namespace StandIn
             return XDocument.Load(file);
         }
 
-        public static string GetString(string name)
-        {
-            if (_strings == null)
-            {
-                var dir = Path.Combine(AppDir, "Resources", "values");
-                _strings = (Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml") : new string[0])
-                    .SelectMany(f => XDocument.Load(f).Root.Elements("string"))
-                    .GroupBy(e => (string)e.Attribute("name")).ToDictionary(g => g.Key, g => g.First().Value);
-            }
-            return name != null && _strings.TryGetValue(name, out var s) ? s : null;
-        }
-
-        internal static string Text(string value) => value != null && value.StartsWith("@string/") ? GetString(value.Substring(8)) : value;
-
         internal static Java.Lang.Object SystemService(string name, Context context) => name switch
         {
             Context.ConnectivityService => Connectivity,
@@ -225,25 +205,18 @@ namespace StandIn
             Context.LayoutInflaterService => new LayoutInflater(context),
             Context.NotificationService => Notifications,
             Context.JobSchedulerService => Jobs,
-            Context.BluetoothService => Bluetooth,
             Context.InputMethodService => Keyboard,
             _ => null,
         };
 
         // ---- permissions ----
 
-        internal static Permission CheckPermission(string permission) =>
-            Permissions.Contains(permission) && (Granted.Contains(permission) || !Dangerous.Any(permission.Contains)) ? Permission.Granted : Permission.Denied;
-
         // The user grants every request for a permission the manifest declares.
         internal static void RequestPermissions(string[] permissions, Action<string[], Permission[]> result)
         {
             var grants = permissions.Select(p => Permissions.Contains(p) ? Permission.Granted : Permission.Denied).ToArray();
             for (int i = 0; i < permissions.Length; i++)
-            {
-                if (grants[i] == Permission.Granted) Granted.Add(permissions[i]);
                 Print($"permission {(grants[i] == Permission.Granted ? "granted" : "denied (not in the manifest)")}: {permissions[i]}");
-            }
             Post(() => result(permissions, grants));
         }
 
@@ -269,9 +242,6 @@ namespace StandIn
             }
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
-            if (intent.Flags.HasFlag(ActivityFlags.ClearTask)) Stack.ForEach(a => a.Finish());
-            else if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && Stack.FindLastIndex(a => a.GetType() == type) is var i && i >= 0)
-                Stack.Skip(i).ToList().ForEach(a => a.Finish());
             Stack.Add(activity);
             Foreground = true;
             Reconcile();
@@ -312,9 +282,8 @@ namespace StandIn
 
         internal static void Broadcast(Intent intent) => Post(() =>
         {
-            var explicitType = intent.Component == null ? null : FindType(intent.Component.ClassName);
-            if (explicitType != null) ((BroadcastReceiver)Activator.CreateInstance(explicitType)).OnReceive(App, intent);
-            else foreach (var (r, f) in Receivers.ToArray()) if (f.Actions.Contains(intent.Action)) r.OnReceive(App, intent);
+            var type = intent.Component == null ? null : FindType(intent.Component.ClassName);
+            if (type != null) ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(App, intent);
         });
 
         public static void SetNetwork(Android.Net.TransportType? transport) => Connectivity.Switch(transport);

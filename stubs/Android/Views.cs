@@ -133,8 +133,6 @@ namespace Android.Views
 
         private View Build(XElement e)
         {
-            if (e.Name.LocalName == "include")
-                return Build(Phone.LayoutXml(Phone.ResId("Layout", e.Attribute("layout").Value.Split('/')[1])).Root);
             var attrs = new XmlAttributes(e);
             var type = Phone.ViewType(e.Name.LocalName);
             View view;

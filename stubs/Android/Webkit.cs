@@ -20,8 +20,6 @@ namespace Android.Webkit
     public interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
-        bool IsForMainFrame { get; }
-        string Method { get; }
     }
 
     public sealed class WebSettings : Java.Lang.Object
@@ -57,7 +55,6 @@ namespace Android.Webkit
         private const string HistoryKey = "WEBVIEW_CHROMIUM_STATE";
         private readonly List<string> _history = new List<string>();
         private int _index = -1;
-        private readonly Dictionary<string, Java.Lang.Object> _interfaces = new Dictionary<string, Java.Lang.Object>();
 
         public WebView(Context context) : base(context) { }
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -69,7 +66,7 @@ namespace Android.Webkit
 
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
         public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
-        public void AddJavascriptInterface(Java.Lang.Object obj, string name) => _interfaces[name] = obj;
+        public void AddJavascriptInterface(Java.Lang.Object obj, string name) { }
         public void Reload() { if (Url != null) Show(Url); }
 
         public void LoadUrl(string url)
@@ -115,8 +112,6 @@ namespace Android.Webkit
         {
             public Request(string url) { Url = Android.Net.Uri.Parse(url); }
             public Android.Net.Uri Url { get; }
-            public bool IsForMainFrame => true;
-            public string Method => "GET";
         }
     }
 

@@ -37,7 +37,7 @@ namespace Android.Widget
         internal override void Apply(IAttributeSet a)
         {
             base.Apply(a);
-            _text = Phone.Text(a.GetAttributeValue(Phone.AndroidNs, "text")) ?? "";
+            _text = a.GetAttributeValue(Phone.AndroidNs, "text") ?? "";
         }
     }
 

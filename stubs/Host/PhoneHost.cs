@@ -26,20 +26,20 @@ namespace StandIn
 
         public bool Quit { get; private set; }
 
-        /// <summary>Boots the phone once per process: the app in appDir (default: beside this program), its data in dataDir (default: a new folder).</summary>
-        public static PhoneHost Start(string appDir = null, string dataDir = null, TextWriter echo = null)
+        /// <summary>Boots the phone once per process: the app beside this program, its data in dataDir (default: a new folder).</summary>
+        public static PhoneHost Start(string dataDir = null, TextWriter echo = null)
         {
             if (_instance != null) return _instance;
             var host = new PhoneHost(echo);
             Phone.Output = host.Add;
-            Phone.Boot(appDir, dataDir ?? Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")));
+            Phone.Boot(dataDir ?? Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")));
             return _instance = host;
         }
 
         public static int Main(string[] args)
         {
             string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
-            var host = Start(Arg("--app"), Arg("--data"), Console.Out);
+            var host = Start(Arg("--data"), Console.Out);
             string line;
             while (!host.Quit && (line = Console.ReadLine()) != null) host.Execute(line);
             return 0;
