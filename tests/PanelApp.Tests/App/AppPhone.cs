@@ -5,9 +5,7 @@ using System.IO;
 using System.Linq;
 using Android.Content;
 using CoreLibrary.App;
-using CoreLibrary.App.AlertTrack;
 using CoreLibrary.Data;
-using CoreLibrary.Scheduler;
 using CoreLibrary.Sychronization;
 using PanelApp.Tests.Server;
 using PanelServerStandIn;
@@ -34,7 +32,7 @@ namespace PanelApp.Tests.App
 
         public AppPhone()
         {
-            StopServices();
+            Core.CorePlatform.Stop();
             Server = StandInServer.Start(Path.Combine(AppContext.BaseDirectory, "panel-data.json"), 0,
                                          Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N") + ".pem"));
             Host = PhoneHost.Start();
@@ -46,22 +44,8 @@ namespace PanelApp.Tests.App
         {
             Phone.Run(() => Phone.Top?.Finish());
             Do("wait 0.1");
-            StopServices();
+            Core.CorePlatform.Stop();
             Server.Dispose();
-        }
-
-        /// <summary>Stops the background services of the core's last start (the app's, or a core test's).</summary>
-        private static void StopServices()
-        {
-            try
-            {
-                PanelMobile.Instance.GetService<ISyncTaskService>().Stop();
-                PanelMobile.Instance.GetService<IScheduledJobService>().Stop();
-                PanelMobile.Instance.GetService<AlertBatchService>().StopService();
-            }
-            catch (PanelMobileMissingServiceException)
-            {
-            }
         }
 
         public string Do(params string[] commands) => string.Join("\n", commands.Select(Host.Execute));

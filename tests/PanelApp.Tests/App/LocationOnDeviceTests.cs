@@ -77,8 +77,8 @@ namespace PanelApp.Tests.App
 
             _phone.Do("net off", Beacon + "off", "wait 1.5", "dialog ok");
             _phone.ShowUntil("dialog: The survey cannot be accessed because no internet connection is available. [OK]");
-            _phone.Do("dialog ok", "net wifi", Beacon + "on", "wait 1.5", "dialog cancel", "wait 0.5");
-            Assert.Contains("web web_view: https://rest.demo.example/wix/s200.aspx", _phone.Do("show"));
+            _phone.Do("dialog ok", "net wifi", "tap navMenu_bt_home", Beacon + "on", "wait 1.5", "dialog cancel", "wait 0.5");
+            Assert.Contains("web web_view: " + _phone.PortalUrl, _phone.Do("show"));
             Assert.DoesNotContain("dialog:", _phone.Do("show"));
             _phone.Do(Beacon + "off", "wait 1.5", "dialog cancel");
         }

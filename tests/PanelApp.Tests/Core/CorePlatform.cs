@@ -21,8 +21,6 @@ namespace PanelApp.Tests.Core
 {
     public class CorePlatform : IPlatformInitializer, IFileManager, INotificationManager, ILogChecker
     {
-        public static CorePlatform Current { get; private set; }
-
         public string Root { get; } = Path.Combine(Path.GetTempPath(), "panelapp-tests", Guid.NewGuid().ToString("N"));
         public string Brand = "{\"visibilityServerInit\":true,\"visibilityNavBar\":true,\"allowAdvertisingId\":true}";
         public IHttpClientProvider HttpClientProvider = new DefaultHttpClientProvider();
@@ -33,24 +31,27 @@ namespace PanelApp.Tests.Core
         /// <summary>Stops the services of the last start and initializes the core on a fresh root.</summary>
         public static CorePlatform Start(Action<CorePlatform> configure = null)
         {
-            if (Current != null)
-            {
-                Current.Stop();
-            }
+            Stop();
             MessageHub.Open.ClearAll();
             var platform = new CorePlatform();
             configure?.Invoke(platform);
-            Current = platform;
             EventLogger.Initialize(platform);
             PanelMobile.Instance.Initialize(platform);
             return platform;
         }
 
-        public void Stop()
+        /// <summary>Stops the background services of the core's last start (the app's, or a core test's).</summary>
+        public static void Stop()
         {
-            PanelMobile.Instance.GetService<ISyncTaskService>().Stop();
-            PanelMobile.Instance.GetService<IScheduledJobService>().Stop();
-            PanelMobile.Instance.GetService<AlertBatchService>().StopService();
+            try
+            {
+                PanelMobile.Instance.GetService<ISyncTaskService>().Stop();
+                PanelMobile.Instance.GetService<IScheduledJobService>().Stop();
+                PanelMobile.Instance.GetService<AlertBatchService>().StopService();
+            }
+            catch (PanelMobileMissingServiceException)
+            {
+            }
         }
 
         public string GetRoot() => Root;

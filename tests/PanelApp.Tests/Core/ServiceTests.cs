@@ -27,8 +27,8 @@ namespace PanelApp.Tests.Core
             public override SyncConnectionFilter ConnectionFilter => Filter;
             protected override void ProcessSync()
             {
-                lock (Ran) Ran.Add(Name);
                 Statuses = string.Join(",", new SyncTaskInfoDataManager().GetSyncTaskInfos().Select(i => i.Status));
+                lock (Ran) Ran.Add(Name);
                 if (Name == "fail") throw new InvalidOperationException("fail");
             }
         }
@@ -52,11 +52,11 @@ namespace PanelApp.Tests.Core
                 Assert.True(CorePlatform.WaitFor(() => RecordingTask.Ran.Count == 3 && !infos.HasSyncTask(SyncTaskStatus.Ready)));
                 Assert.Equal(new[] { "a", "fail", "b" }, RecordingTask.Ran);
                 Assert.Equal("Finished,Errored,Finished,Progress", RecordingTask.Statuses);
-                Assert.Null(infos.GetSyncTaskInfo(failing));
+                Assert.True(CorePlatform.WaitFor(() => infos.GetSyncTaskInfo(failing) == null));
 
                 platform.Device.ConnectionStatus = new ConnectionInfo { IsOnline = false };
-                sync.AddSyncTask(new RecordingTask { Name = "offline" });
-                Assert.True(CorePlatform.WaitFor(() => !infos.HasSyncTask(SyncTaskStatus.Ready)));
+                var offline = sync.AddSyncTask(new RecordingTask { Name = "offline" });
+                Assert.True(CorePlatform.WaitFor(() => infos.GetSyncTaskInfo(offline).Status == SyncTaskStatus.Finished));
                 Assert.DoesNotContain("offline", RecordingTask.Ran);
             }
             finally

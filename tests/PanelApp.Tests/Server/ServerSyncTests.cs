@@ -35,7 +35,7 @@ namespace PanelApp.Tests.Server
 
         public void Dispose()
         {
-            _platform.Stop();
+            CorePlatform.Stop();
             _server.Dispose();
             File.Delete(_pem);
         }
