@@ -12,7 +12,7 @@ using StandIn;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
@@ -35,9 +35,7 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        public Application() { }
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
-        public override Context ApplicationContext => this;
         public virtual void OnCreate() { }
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Phone.Lifecycle.Add(callback);
 
@@ -57,23 +55,17 @@ namespace Android.App
     {
         // -1 destroyed, 0 new, 1 created/stopped, 2 started, 3 resumed
         internal int State;
-        private bool _stopped;
         internal readonly List<Dialog> Dialogs = new List<Dialog>();
         private FragmentManager _fragments;
 
-        public Intent Intent { get; set; }
         public bool IsFinishing { get; private set; }
         public FragmentManager FragmentManager => _fragments ??= new FragmentManager(this);
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
         internal View ContentView { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
-        protected virtual void OnRestart() { }
-        protected virtual void OnStart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data) { }
         public virtual void OnBackPressed() { if (!FragmentManager.PopBackStackImmediate()) Finish(); }
 
@@ -87,7 +79,6 @@ namespace Android.App
             if (Looper.MainLooper.IsCurrentThread) action(); else Phone.Post(action);
         }
 
-        public override void StartActivity(Intent intent) => Phone.StartActivity(intent, this, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => Phone.StartActivity(intent, this, requestCode);
 
         public void Finish()
@@ -109,8 +100,7 @@ namespace Android.App
                         Phone.Notify(c => c.OnActivityCreated(this, null));
                         break;
                     case 1:
-                        if (_stopped) OnRestart();
-                        OnStart(); State = 2;
+                        State = 2;
                         Phone.Notify(c => c.OnActivityStarted(this));
                         break;
                     default:
@@ -129,14 +119,14 @@ namespace Android.App
                 {
                     case 3: OnPause(); Phone.Notify(c => c.OnActivityPaused(this)); break;
                     case 2:
-                        _stopped = true; OnStop(); Phone.Notify(c => c.OnActivityStopped(this));
+                        Phone.Notify(c => c.OnActivityStopped(this));
                         if (IsFinishing) break;
                         var state = new Bundle();
-                        foreach (var f in FragmentManager.Added.ToList()) f.OnSaveInstanceState(new Bundle());
+                        foreach (var f in FragmentManager.Added.ToList()) f.OnSaveInstanceState(state);
                         Phone.Notify(c => c.OnActivitySaveInstanceState(this, state));
                         break;
                     default:
-                        OnDestroy(); Phone.Notify(c => c.OnActivityDestroyed(this));
+                        Phone.Notify(c => c.OnActivityDestroyed(this));
                         Dialogs.Clear();
                         break;
                 }
@@ -145,28 +135,23 @@ namespace Android.App
         }
     }
 
-    public abstract class Service : ContextWrapper
-    {
-        public virtual void OnCreate() { }
-        public virtual void OnDestroy() { }
-        public abstract IBinder OnBind(Intent intent);
-    }
+    public abstract class Service : ContextWrapper { }
 
-    public enum PopBackStackFlags { None = 0, Inclusive = 1 }
+    public enum PopBackStackFlags { None = 0 }
 
     public class FragmentTransaction : Java.Lang.Object
     {
         internal readonly FragmentManager Manager;
-        internal readonly List<(bool add, bool replace, int container, Fragment fragment, string tag)> Ops = new List<(bool, bool, int, Fragment, string)>();
+        internal readonly List<(bool add, int container, Fragment fragment)> Ops = new List<(bool, int, Fragment)>();
         internal readonly List<Fragment> Hidden = new List<Fragment>();
         internal bool ToBackStack;
         internal string Name { get; private set; }
 
         internal FragmentTransaction(FragmentManager manager) { Manager = manager; }
 
-        public FragmentTransaction Add(Fragment fragment, string tag) { Ops.Add((true, false, 0, fragment, tag)); return this; }
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { Ops.Add((true, true, containerViewId, fragment, tag)); return this; }
-        public FragmentTransaction Remove(Fragment fragment) { Ops.Add((false, false, fragment.Id, fragment, null)); return this; }
+        public FragmentTransaction Add(Fragment fragment, string tag) { Ops.Add((true, 0, fragment)); return this; }
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { Ops.Add((true, containerViewId, fragment)); return this; }
+        public FragmentTransaction Remove(Fragment fragment) { Ops.Add((false, fragment.Id, fragment)); return this; }
         public FragmentTransaction AddToBackStack(string name) { ToBackStack = true; Name = name; return this; }
         public int Commit() { Manager.Enqueue(() => Manager.Execute(this)); return ToBackStack ? Manager.BackStackEntryCount : -1; }
     }
@@ -184,13 +169,13 @@ namespace Android.App
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         internal int BackStackEntryCount => _stack.Count;
-        public void PopBackStack() => Enqueue(() => Pop(null, false));
-        public void PopBackStack(string name, PopBackStackFlags flags) => Enqueue(() => Pop(name, flags == PopBackStackFlags.Inclusive));
+        public void PopBackStack() => Enqueue(() => Pop(null));
+        public void PopBackStack(string name, PopBackStackFlags flags) => Enqueue(() => Pop(name));
 
         public bool PopBackStackImmediate()
         {
             Sync();
-            bool popped = Pop(null, false);
+            bool popped = Pop(null);
             Sync();
             return popped;
         }
@@ -208,12 +193,11 @@ namespace Android.App
                 var f = op.fragment;
                 if (!op.add) { Added.Remove(f); _leaving.Add(f); continue; }
                 f.Id = op.container;
-                f.Tag = op.tag ?? f.Tag;
                 f.Manager = this;
                 foreach (var g in Added.Where(g => op.container != 0 && g.Id == op.container && g.Shown).ToList())
                 {
                     if (t.ToBackStack) { g.Shown = false; t.Hidden.Add(g); }
-                    else if (op.replace) { Added.Remove(g); _leaving.Add(g); }
+                    else { Added.Remove(g); _leaving.Add(g); }
                 }
                 f.Shown = true;
                 Added.Add(f);
@@ -221,24 +205,21 @@ namespace Android.App
             if (t.ToBackStack) _stack.Add(t);
         }
 
-        private bool Pop(string name, bool inclusive)
+        // Pops the top transaction, or (with a name) every transaction above the last one of that name.
+        private bool Pop(string name)
         {
             int index = _stack.Count - 1;
-            if (name != null || inclusive)
+            if (name != null)
             {
-                index = name == null ? 0 : _stack.FindLastIndex(t => t.Name == name);
-                if (index >= 0 && !inclusive) index++;
+                index = _stack.FindLastIndex(t => t.Name == name);
+                if (index >= 0) index++;
             }
             if (index < 0 || index >= _stack.Count) return false;
             for (int i = _stack.Count - 1; i >= index; i--)
             {
                 var t = _stack[i];
                 _stack.RemoveAt(i);
-                foreach (var op in Enumerable.Reverse(t.Ops))
-                {
-                    if (op.add) { Added.Remove(op.fragment); _leaving.Add(op.fragment); }
-                    else { Added.Add(op.fragment); op.fragment.Shown = true; }
-                }
+                foreach (var op in Enumerable.Reverse(t.Ops)) { Added.Remove(op.fragment); _leaving.Add(op.fragment); }
                 foreach (var g in t.Hidden) g.Shown = true;
             }
             return true;
@@ -274,23 +255,18 @@ namespace Android.App
         internal FragmentManager Manager;
 
         public Activity Activity { get; private set; }
-        public Context Context => Activity;
         public FragmentManager FragmentManager => Manager;
-        public string Tag { get; internal set; }
         public int Id { get; internal set; }
         public View View { get; private set; }
 
-        public virtual void OnAttach(Context context) { if (context is Activity a) OnAttach(a); }
         public virtual void OnAttach(Activity activity) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroyView() { }
-        public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults) { }
@@ -305,7 +281,6 @@ namespace Android.App
                 throw new Java.Lang.Exception($"No view found for id 0x{Id:x} ({Phone.ResName("Id", Id)}) for fragment {GetType().Name}");
             View = OnCreateView(activity.LayoutInflater, container, null);
             if (View != null) container?.AddView(View);
-            OnActivityCreated(null);
         }
 
         internal virtual void Started(bool started) { }
@@ -323,7 +298,7 @@ namespace Android.App
             {
                 switch (State)
                 {
-                    case 0: Activity = activity; OnAttach((Context)activity); OnCreate(null); break;
+                    case 0: Activity = activity; OnAttach(activity); OnCreate(null); break;
                     case 1: CreateView(activity); break;
                     case 2: OnStart(); Started(true); break;
                     default: OnResume(); break;
@@ -337,7 +312,7 @@ namespace Android.App
                     case 4: OnPause(); break;
                     case 3: OnStop(); Started(false); break;
                     case 2: DestroyView(); break;
-                    default: OnDestroy(); OnDetach(); Activity = null; break;
+                    default: OnDetach(); Activity = null; break;
                 }
                 State--;
             }
@@ -371,7 +346,7 @@ namespace Android.App
             base.CreateView(activity);
             _viewDestroyed = false;
             Dialog = OnCreateDialog(null);
-            Dialog.Dismissed += () => OnDismiss(Dialog);
+            Dialog.DismissEvent += (sender, e) => OnDismiss(Dialog);
         }
 
         internal override void Started(bool started) { if (started) Dialog?.Show(); else Dialog?.Hide(); }
@@ -389,17 +364,13 @@ namespace Android.App
     {
         internal readonly Activity Owner;
         internal bool IsCancelable = true;
-        internal string Title;
-        internal event Action Dismissed;
 
         public Dialog(Context context)
         {
             if (!Looper.MainLooper.IsCurrentThread) throw new Java.Lang.Exception("Can't create handler inside thread that has not called Looper.prepare()");
-            Context = context;
             Owner = context as Activity ?? Phone.Top;
         }
 
-        public Context Context { get; }
         public bool IsShowing { get; private set; }
         public event EventHandler DismissEvent;
 
@@ -418,13 +389,10 @@ namespace Android.App
         {
             IsShowing = false;
             if (Owner == null || !Owner.Dialogs.Remove(this)) return;
-            Dismissed?.Invoke();
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Cancel() => Dismiss();
-
-        internal virtual string Text => Title ?? "";
+        internal virtual string Text => "";
         internal virtual IEnumerable<string> ButtonNames => Enumerable.Empty<string>();
         internal virtual bool Press(DialogButtonType which) => false;
     }
@@ -436,9 +404,8 @@ namespace Android.App
             new SortedDictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
 
         protected AlertDialog(Context context) : base(context) { }
-        public void SetMessage(string message) => Message = message;
 
-        internal override string Text => string.Join(": ", new[] { Title, Message }.Where(s => !string.IsNullOrEmpty(s)));
+        internal override string Text => Message ?? "";
         internal override IEnumerable<string> ButtonNames => Buttons.Values.Reverse().Select(b => b.text);
 
         internal override bool Press(DialogButtonType which)
@@ -469,16 +436,15 @@ namespace Android.App
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
-        internal override string Text => "progress" + (string.IsNullOrEmpty(base.Text) ? "" : ": " + base.Text);
+        internal override string Text => "progress";
     }
 
-    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+    public enum NotificationImportance { Default = 3 }
 
     public sealed class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
         public string Id { get; }
-        public string Name { get; }
     }
 
     public class Notification : Java.Lang.Object
@@ -535,31 +501,31 @@ namespace Android.App
 
         private PendingIntent(bool activity, Intent intent) { _activity = activity; Intent = intent; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(true, requestCode, intent, flags);
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(false, requestCode, intent, flags);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(true, requestCode, intent);
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(false, requestCode, intent);
 
-        // Equal requests (kind, request code, intent without extras) give the same PendingIntent, as on Android.
-        private static PendingIntent Get(bool activity, int requestCode, Intent intent, PendingIntentFlags flags)
+        // Equal requests (kind, request code, intent without extras) give the same PendingIntent, as on Android;
+        // the app always asks for FLAG_UPDATE_CURRENT, so the existing one takes the new intent's extras.
+        private static PendingIntent Get(bool activity, int requestCode, Intent intent)
         {
             var key = $"{activity}|{requestCode}|{intent.Key}";
             lock (All)
             {
                 if (All.TryGetValue(key, out var existing))
                 {
-                    if (flags.HasFlag(PendingIntentFlags.UpdateCurrent)) existing.Intent = new Intent(intent);
+                    existing.Intent = new Intent(intent);
                     return existing;
                 }
                 return All[key] = new PendingIntent(activity, new Intent(intent));
             }
         }
 
-        public void Send() => Send(null, Result.Ok, null);
-
-        public void Send(Context context, [Android.Runtime.GeneratedEnum] Result code, Intent fillIn)
+        // Starts the activity or delivers the broadcast, with the fill-in intent's extras added.
+        internal void Send(Intent fillIn = null)
         {
             var intent = new Intent(Intent);
             if (fillIn != null) foreach (var kv in fillIn.Extras.Values) intent.Extras.Values[kv.Key] = kv.Value;
-            if (_activity) Phone.StartActivity(intent.AddFlags(ActivityFlags.NewTask), null, -1);
+            if (_activity) Phone.StartActivity(intent, null, -1);
             else Phone.Broadcast(intent);
         }
     }
@@ -569,26 +535,23 @@ namespace Android.App.Job
 {
     public sealed class JobParameters : Java.Lang.Object
     {
-        internal JobParameters(int jobId) { JobId = jobId; }
-        public int JobId { get; }
+        internal JobParameters() { }
     }
 
     public abstract class JobService : Service
     {
-        public override IBinder OnBind(Intent intent) => null;
         public abstract bool OnStartJob(JobParameters @params);
         public abstract bool OnStopJob(JobParameters @params);
     }
 
     public sealed class JobInfo : Java.Lang.Object
     {
-        public int Id { get; private set; }
         public ComponentName Service { get; private set; }
 
         public sealed class Builder : Java.Lang.Object
         {
             private readonly JobInfo _job = new JobInfo();
-            public Builder(int jobId, ComponentName jobService) { _job.Id = jobId; _job.Service = jobService; }
+            public Builder(int jobId, ComponentName jobService) { _job.Service = jobService; }
             public JobInfo Build() => _job;
         }
     }
@@ -603,12 +566,7 @@ namespace Android.App.Job
         {
             var type = Phone.FindType(job.Service.ClassName);
             if (type == null || !typeof(JobService).IsAssignableFrom(type)) return ResultFailure;
-            Phone.Post(() =>
-            {
-                var service = (JobService)Activator.CreateInstance(type);
-                service.OnCreate();
-                if (!service.OnStartJob(new JobParameters(job.Id))) service.OnDestroy();
-            });
+            Phone.Post(() => ((JobService)Activator.CreateInstance(type)).OnStartJob(new JobParameters()));
             return ResultSuccess;
         }
     }

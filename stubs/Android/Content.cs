@@ -2,7 +2,6 @@
 // Android.Content.PM (package manager, permissions) and Android.Content.Res (resources, configuration, assets).
 // Assets are the app's Assets/ folder beside its assembly; FilesDir is a folder of this run.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Android.OS;
 using StandIn;
@@ -20,37 +19,26 @@ namespace Android.Content
         public const string JobSchedulerService = "jobscheduler";
         public const string InputMethodService = "input_method";
 
-        public virtual Context ApplicationContext => Phone.App;
+        public Context ApplicationContext => Phone.App;
         public string PackageName => Phone.Package;
         public Android.Content.PM.PackageManager PackageManager { get; } = new Android.Content.PM.PackageManager();
         public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
         public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
         public ContentResolver ContentResolver { get; } = new ContentResolver();
-        public Java.IO.File FilesDir => Dir("files");
-
-        private static Java.IO.File Dir(string name)
-        {
-            var f = new Java.IO.File(Path.Combine(Phone.DataDir, name));
-            f.Mkdirs();
-            return f;
-        }
+        public Java.IO.File FilesDir => new Java.IO.File(Directory.CreateDirectory(Path.Combine(Phone.DataDir, "files")).FullName);
 
         public virtual Java.Lang.Object GetSystemService(string name) => Phone.SystemService(name, this);
-        public virtual void StartActivity(Intent intent) => Phone.StartActivity(intent, null, -1);
+        public void StartActivity(Intent intent) => Phone.StartActivity(intent, null, -1);
     }
 
     public class ContextWrapper : Context { }
 
     public sealed class ContentResolver : Java.Lang.Object { }
 
-    [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, SingleTop = 0x20000000, NoHistory = 0x40000000 }
-
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(Context context, Java.Lang.Class cls) { PackageName = Phone.Package; ClassName = cls.Name; }
-        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
-        public string PackageName { get; }
+        public ComponentName(Context context, Java.Lang.Class cls) { ClassName = cls.Name; }
+        internal ComponentName(string cls) { ClassName = cls; }
         public string ClassName { get; }
     }
 
@@ -60,47 +48,40 @@ namespace Android.Content
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
 
-        internal Bundle ExtrasBundle = new Bundle();
-        internal readonly List<string> Categories = new List<string>();
+        internal Bundle Extras = new Bundle();
 
         public Intent() { }
         public Intent(string action) { Action = action; }
         public Intent(Context context, Type type) { Component = new ComponentName(context, Java.Lang.Class.FromType(type)); }
         public Intent(Intent other)
         {
-            Action = other.Action; Data = other.Data; Type = other.Type; Component = other.Component; Flags = other.Flags;
-            ExtrasBundle = new Bundle(other.ExtrasBundle); Categories.AddRange(other.Categories);
+            Action = other.Action; Data = other.Data; Type = other.Type; Component = other.Component;
+            Extras = new Bundle(other.Extras);
         }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
         public string Type { get; set; }
         public ComponentName Component { get; set; }
-        public ActivityFlags Flags { get; set; }
-        public Bundle Extras => ExtrasBundle;
 
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
-        public Intent PutExtra(string name, string value) { ExtrasBundle.Values[name] = value; return this; }
-        public Intent PutExtra(string name, int value) { ExtrasBundle.Values[name] = value; return this; }
-        public Intent PutExtra(string name, bool value) { ExtrasBundle.Values[name] = value; return this; }
-        public int GetIntExtra(string name, int defaultValue) => ExtrasBundle.GetInt(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => ExtrasBundle.GetBoolean(name, defaultValue);
+        public Intent PutExtra(string name, int value) { Extras.Values[name] = value; return this; }
+        public Intent PutExtra(string name, bool value) { Extras.Values[name] = value; return this; }
+        public int GetIntExtra(string name, int defaultValue) => Extras.GetInt(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
 
         public static Intent CreateChooser(Intent target, string title)
         {
             var chooser = new Intent(ActionChooser);
-            chooser.ExtrasBundle.Values[ExtraIntent] = target;
+            chooser.Extras.Values[ExtraIntent] = target;
             return chooser;
         }
 
         // Android's filterEquals: the parts that identify an intent (not its extras).
-        internal string Key => $"{Action}|{Data}|{Type}|{Component?.ClassName}|{string.Join(",", Categories)}";
+        internal string Key => $"{Action}|{Data}|{Type}|{Component?.ClassName}";
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -114,13 +95,9 @@ namespace Android.Content
         public string Name { get; set; }
     }
 
-    public interface IDialogInterface
-    {
-        void Cancel();
-        void Dismiss();
-    }
+    public interface IDialogInterface { }
 
-    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+    public enum DialogButtonType { Positive = -1, Negative = -2 }
 
     public class DialogClickEventArgs : EventArgs { }
 }
@@ -130,20 +107,18 @@ namespace Android.Content.PM
     public enum Permission { Granted = 0, Denied = -1 }
 
     [Flags]
-    public enum PackageInfoFlags { Activities = 1 }
+    public enum PackageInfoFlags { }
 
     public sealed class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
-        public int VersionCode { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
     {
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            return packageName != Phone.Package ? null : new PackageInfo { PackageName = Phone.Package, VersionName = Phone.VersionName, VersionCode = Phone.VersionCode };
+            return packageName != Phone.Package ? null : new PackageInfo { VersionName = Phone.VersionName };
         }
 
         public bool HasSystemFeature(string name) => Phone.Features.Contains(name);
@@ -152,7 +127,7 @@ namespace Android.Content.PM
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
+    public enum Orientation { Portrait = 1, Landscape = 2 }
 
     public sealed class Configuration : Java.Lang.Object
     {

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
     public sealed class GeneratedEnumAttribute : Attribute { }
@@ -16,11 +16,7 @@ namespace Java.Lang
 {
     public class Object : IDisposable
     {
-        public Object() { }
-        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { Handle = handle; }
-        public IntPtr Handle { get; private set; }
-        public void Dispose() { Dispose(true); }
-        protected virtual void Dispose(bool disposing) { }
+        public void Dispose() { }
         // A managed array handed to Java (as for IValueCallback.OnReceiveValue).
         public static implicit operator Object(Object[] value) => value == null ? null : new JavaArray(value);
     }
@@ -33,7 +29,6 @@ namespace Java.Lang
 
     public class Exception : System.Exception
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
     }
 
@@ -54,9 +49,6 @@ namespace Java.IO
         public File(string path) { _path = System.IO.Path.GetFullPath(path); }
         public string AbsolutePath => _path;
         public string Parent => System.IO.Path.GetDirectoryName(_path);
-        public bool Exists() => System.IO.File.Exists(_path) || System.IO.Directory.Exists(_path);
-        public bool Mkdirs() { if (Exists()) return false; System.IO.Directory.CreateDirectory(_path); return true; }
-        public override string ToString() => _path;
     }
 }
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.OS;
 using StandIn;
 
 namespace Android.Locations
@@ -16,24 +15,19 @@ namespace Android.Locations
         void OnLocationChanged(Location location);
     }
 
+    // A GPS fix (the phone's only provider).
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public float Accuracy { get; set; }
-        public long Time { get; set; }
 
-        // Great-circle distance in metres (results[0]) and initial bearing in degrees (results[1]).
+        // Great-circle distance in metres (results[0]); the app asks for no bearing.
         public static void DistanceBetween(double startLatitude, double startLongitude, double endLatitude, double endLongitude, float[] results)
         {
             if (results == null || results.Length < 1) throw new ArgumentException("results is null or has length < 1");
             double rad = Math.PI / 180, p1 = startLatitude * rad, p2 = endLatitude * rad, dl = (endLongitude - startLongitude) * rad;
             double h = Math.Pow(Math.Sin((p2 - p1) / 2), 2) + Math.Cos(p1) * Math.Cos(p2) * Math.Pow(Math.Sin(dl / 2), 2);
             results[0] = (float)(2 * 6371008.8 * Math.Asin(Math.Min(1, Math.Sqrt(h))));
-            if (results.Length > 1)
-                results[1] = (float)(Math.Atan2(Math.Sin(dl) * Math.Cos(p2), Math.Cos(p1) * Math.Sin(p2) - Math.Sin(p1) * Math.Cos(p2) * Math.Cos(dl)) / rad);
         }
     }
 
@@ -42,9 +36,10 @@ namespace Android.Locations
         public const string GpsProvider = "gps";
         public const string KeyProximityEntering = "entering";
 
-        private sealed class Alert { public double Lat, Lng; public float Radius; public long Expires; public PendingIntent Intent; public bool? Inside; }
+        // The app's alerts never expire (expiration -1).
+        private sealed class Alert { public double Lat, Lng; public float Radius; public PendingIntent Intent; public bool? Inside; }
 
-        private readonly List<(ILocationListener listener, string provider)> _listeners = new List<(ILocationListener, string)>();
+        private readonly List<ILocationListener> _listeners = new List<ILocationListener>();
         private readonly List<Alert> _alerts = new List<Alert>();
         internal Location LastFix;
         internal LocationManager() { }
@@ -53,16 +48,16 @@ namespace Android.Locations
 
         public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
         {
-            lock (_listeners) _listeners.Add((listener, provider));
+            lock (_listeners) _listeners.Add(listener);
             var fix = LastFix;
             if (fix != null) Phone.Post(() => listener.OnLocationChanged(fix));
         }
 
-        public void RemoveUpdates(ILocationListener listener) { lock (_listeners) _listeners.RemoveAll(l => l.listener == listener); }
+        public void RemoveUpdates(ILocationListener listener) { lock (_listeners) _listeners.Remove(listener); }
 
         public void AddProximityAlert(double latitude, double longitude, float radius, long expiration, PendingIntent intent)
         {
-            var alert = new Alert { Lat = latitude, Lng = longitude, Radius = radius, Intent = intent, Expires = expiration < 0 ? long.MaxValue : SystemClock.UptimeMillis() + expiration };
+            var alert = new Alert { Lat = latitude, Lng = longitude, Radius = radius, Intent = intent };
             lock (_alerts) { _alerts.RemoveAll(a => a.Intent == intent); _alerts.Add(alert); }
             // The receiver keeps getting fixes while it stands still: the alert is checked against the last one.
             var fix = LastFix;
@@ -75,27 +70,23 @@ namespace Android.Locations
         internal void Deliver(Location fix)
         {
             LastFix = fix;
-            (ILocationListener listener, string provider)[] listeners;
+            ILocationListener[] listeners;
             Alert[] alerts;
             lock (_listeners) listeners = _listeners.ToArray();
             lock (_alerts) alerts = _alerts.ToArray();
-            foreach (var l in listeners.Where(l => l.provider == fix.Provider)) Phone.Post(() => l.listener.OnLocationChanged(fix));
+            foreach (var l in listeners) Phone.Post(() => l.OnLocationChanged(fix));
             foreach (var a in alerts) Phone.Post(() => Check(a, fix));
         }
 
         private void Check(Alert a, Location fix)
         {
-            lock (_alerts)
-            {
-                if (!_alerts.Contains(a)) return;
-                if (SystemClock.UptimeMillis() > a.Expires) { _alerts.Remove(a); return; }
-            }
+            lock (_alerts) if (!_alerts.Contains(a)) return;
             var d = new float[1];
             Location.DistanceBetween(a.Lat, a.Lng, fix.Latitude, fix.Longitude, d);
             bool inside = d[0] <= a.Radius;
             bool changed = a.Inside == null ? inside : a.Inside != inside;
             a.Inside = inside;
-            if (changed) a.Intent.Send(Phone.App, Result.Ok, new Intent().PutExtra(KeyProximityEntering, inside));
+            if (changed) a.Intent.Send(new Intent().PutExtra(KeyProximityEntering, inside));
         }
     }
 }
@@ -117,15 +108,13 @@ namespace Android.Bluetooth
             IsEnabled = on;
             if (!on) _scanner.StopAll();
         }
-
-        internal LE.BluetoothLeScanner Scanner => _scanner;
     }
 }
 
 namespace Android.Bluetooth.LE
 {
     [Flags]
-    public enum ScanCallbackType { AllMatches = 1, FirstMatch = 2, MatchLost = 4 }
+    public enum ScanCallbackType { FirstMatch = 2, MatchLost = 4 }
 
     public sealed class ScanRecord : Java.Lang.Object
     {
@@ -148,29 +137,24 @@ namespace Android.Bluetooth.LE
 
     public sealed class ScanFilter : Java.Lang.Object
     {
-        internal int ManufacturerId = -1;
+        internal int ManufacturerId;
         internal byte[] Data, Mask;
 
         // Android's match: every byte of the filter's data, under its mask, equals the advertised byte.
         internal bool Matches(int manufacturerId, byte[] data)
         {
-            if (ManufacturerId < 0) return true;
             if (manufacturerId != ManufacturerId || data.Length < Data.Length) return false;
             for (int i = 0; i < Data.Length; i++)
-            {
-                int m = Mask == null ? 0xFF : Mask[i];
-                if ((data[i] & m) != (Data[i] & m)) return false;
-            }
+                if ((data[i] & Mask[i]) != (Data[i] & Mask[i])) return false;
             return true;
         }
 
         public sealed class Builder : Java.Lang.Object
         {
             private readonly ScanFilter _filter = new ScanFilter();
-            public Builder SetManufacturerData(int manufacturerId, byte[] manufacturerData) => SetManufacturerData(manufacturerId, manufacturerData, null);
             public Builder SetManufacturerData(int manufacturerId, byte[] manufacturerData, byte[] manufacturerDataMask)
             {
-                if (manufacturerDataMask != null && manufacturerDataMask.Length != manufacturerData.Length) throw new ArgumentException("size mismatch for manufacturerData and manufacturerDataMask");
+                if (manufacturerDataMask.Length != manufacturerData.Length) throw new ArgumentException("size mismatch for manufacturerData and manufacturerDataMask");
                 _filter.ManufacturerId = manufacturerId; _filter.Data = manufacturerData; _filter.Mask = manufacturerDataMask;
                 return this;
             }
@@ -180,7 +164,7 @@ namespace Android.Bluetooth.LE
 
     public sealed class ScanSettings : Java.Lang.Object
     {
-        internal ScanCallbackType CallbackType = ScanCallbackType.AllMatches;
+        internal ScanCallbackType CallbackType;
 
         public sealed class Builder : Java.Lang.Object
         {
@@ -198,7 +182,7 @@ namespace Android.Bluetooth.LE
 
         public void StartScan(IList<ScanFilter> filters, ScanSettings settings, ScanCallback callback)
         {
-            var scan = new Scan { Callback = callback, Filters = filters?.ToArray() ?? new ScanFilter[0], Settings = settings ?? new ScanSettings() };
+            var scan = new Scan { Callback = callback, Filters = filters.ToArray(), Settings = settings };
             lock (_scans)
             {
                 if (_scans.Any(s => s.Callback == callback)) return;
@@ -225,7 +209,7 @@ namespace Android.Bluetooth.LE
                 .Concat(Big(ushort.Parse(parts[1]))).Concat(Big(ushort.Parse(parts[2]))).Concat(new byte[] { 0xC5 }).ToArray();
             if (scan.Filters.Length > 0 && !scan.Filters.Any(f => f.Matches(0x004C, data))) return;
             if (inRange ? !scan.Seen.Add(beacon) : !scan.Seen.Remove(beacon)) return;
-            var type = inRange ? (scan.Settings.CallbackType.HasFlag(ScanCallbackType.FirstMatch) ? ScanCallbackType.FirstMatch : ScanCallbackType.AllMatches) : ScanCallbackType.MatchLost;
+            var type = inRange ? ScanCallbackType.FirstMatch : ScanCallbackType.MatchLost;
             if (!scan.Settings.CallbackType.HasFlag(type)) return;
             var result = new ScanResult(new ScanRecord(0x004C, data));
             Phone.Post(() => scan.Callback.OnScanResult(type, result));

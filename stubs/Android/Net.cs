@@ -12,7 +12,6 @@ namespace Android.Net
     {
         private readonly string _value;
         private Uri(string value) { _value = value; }
-        public static Uri Parse(string uriString) => new Uri(uriString);
         public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
         public override string ToString() => _value;
     }
@@ -90,7 +89,7 @@ namespace Android.Net
 
 namespace Android.Net.Wifi
 {
-    public enum WifiState { Disabling = 0, Disabled = 1, Enabling = 2, Enabled = 3, Unknown = 4 }
+    public enum WifiState { Disabled = 1, Enabled = 3 }
 
     public sealed class WifiInfo : Java.Lang.Object
     {

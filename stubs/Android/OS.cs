@@ -2,12 +2,11 @@
 // The main looper is one UI thread owned by the host: every Handler post and RunOnUiThread runs on it, in order.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading;
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29 }
+    public enum BuildVersionCodes { N = 24, O = 26, Q = 29 }
 
     public static class Build
     {
@@ -26,7 +25,6 @@ namespace Android.OS
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
         public Bundle() { }
         internal Bundle(Bundle other) { if (other != null) foreach (var kv in other.Values) Values[kv.Key] = kv.Value; }
-        public bool ContainsKey(string key) => Values.ContainsKey(key);
         public void PutString(string key, string value) => Values[key] = value;
         public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
         public int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
@@ -38,20 +36,11 @@ namespace Android.OS
         public int What { get; set; }
     }
 
-    public static class SystemClock
-    {
-        private static readonly Stopwatch Clock = Stopwatch.StartNew();
-        public static long UptimeMillis() => Clock.ElapsedMilliseconds;
-    }
-
     public sealed class Looper : Java.Lang.Object
     {
-        private sealed class Entry { public long Due; public long Seq; public Handler Handler; public Action Run; public Message Msg; }
-
         private static Looper _main;
         private static readonly object Gate = new object();
-        private readonly List<Entry> _queue = new List<Entry>();
-        private long _seq;
+        private readonly List<(Handler handler, Action run)> _queue = new List<(Handler, Action)>();
         private bool _busy;
         internal readonly Thread Thread;
 
@@ -63,67 +52,57 @@ namespace Android.OS
 
         public static Looper MainLooper { get { lock (Gate) return _main ??= new Looper(); } }
 
-        public static Looper MyLooper() => _main != null && Thread.CurrentThread == _main.Thread ? _main : null;
-
         public bool IsCurrentThread => Thread.CurrentThread == Thread;
 
-        internal void Enqueue(Handler handler, Action run, Message msg, long delayMillis)
+        internal void Enqueue(Handler handler, Action run)
         {
             lock (_queue)
             {
-                var e = new Entry { Due = SystemClock.UptimeMillis() + Math.Max(0, delayMillis), Seq = _seq++, Handler = handler, Run = run, Msg = msg };
-                int i = _queue.FindIndex(x => x.Due > e.Due);
-                _queue.Insert(i < 0 ? _queue.Count : i, e);
+                _queue.Add((handler, run));
                 Monitor.PulseAll(_queue);
             }
         }
 
-        internal void Remove(Handler handler, Func<Action, Message, bool> match)
+        internal void Remove(Handler handler)
         {
-            lock (_queue) _queue.RemoveAll(e => e.Handler == handler && match(e.Run, e.Msg));
+            lock (_queue) _queue.RemoveAll(e => e.handler == handler);
         }
 
-        // True when nothing is running and nothing is due within the given time.
-        internal bool IsIdle(long withinMillis = 0)
+        // True when nothing is running and nothing is queued.
+        internal bool IsIdle()
         {
-            lock (_queue) return !_busy && (_queue.Count == 0 || _queue[0].Due > SystemClock.UptimeMillis() + withinMillis);
+            lock (_queue) return !_busy && _queue.Count == 0;
         }
 
         private void Loop()
         {
             while (true)
             {
-                Entry next;
+                Action next;
                 lock (_queue)
                 {
-                    while (_queue.Count == 0 || _queue[0].Due > SystemClock.UptimeMillis())
-                        Monitor.Wait(_queue, _queue.Count == 0 ? 1000 : (int)Math.Max(1, _queue[0].Due - SystemClock.UptimeMillis()));
-                    next = _queue[0];
+                    while (_queue.Count == 0) Monitor.Wait(_queue);
+                    next = _queue[0].run;
                     _queue.RemoveAt(0);
                     _busy = true;
                 }
-                try
-                {
-                    if (next.Run != null) next.Run();
-                    else next.Handler.HandleMessage(next.Msg);
-                }
+                try { next(); }
                 catch (System.Exception e) { StandIn.Phone.Crash(e); }
                 finally { lock (_queue) _busy = false; }
             }
         }
     }
 
+    // Posts run on its looper in order. No message is ever sent to it: the app only overrides HandleMessage and removes messages.
     public class Handler : Java.Lang.Object
     {
-        public Handler() : this(Looper.MyLooper() ?? throw new Java.Lang.Exception("Can't create handler inside thread that has not called Looper.prepare()")) { }
         public Handler(Looper looper) { Looper = looper; }
         public Looper Looper { get; }
 
         public virtual void HandleMessage(Message msg) { }
 
-        public bool Post(Action action) => PostDelayed(action, 0);
-        public bool PostDelayed(Action action, long delayMillis) { Looper.Enqueue(this, action, null, delayMillis); return true; }
-        public void RemoveMessages(int what) => Looper.Remove(this, (a, m) => m != null && m.What == what);
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, (a, m) => token == null);
+        public bool Post(Action action) { Looper.Enqueue(this, action); return true; }
+        public void RemoveMessages(int what) { }
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) { if (token == null) Looper.Remove(this); }
     }
 }

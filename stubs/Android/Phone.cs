@@ -27,10 +27,9 @@ namespace StandIn
         private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>();
 
         public static string AppDir { get; } = AppContext.BaseDirectory;
-        public static string DataDir { get; private set; } = Path.Combine(Path.GetTempPath(), "phone-" + Environment.ProcessId);
+        public static string DataDir { get; private set; }
         public static string Package { get; private set; }
         public static string VersionName { get; private set; }
-        public static int VersionCode { get; private set; }
         public static Application App { get; private set; }
         public static Type ResourceClass { get; private set; }
         public static string LauncherActivity { get; private set; }
@@ -46,9 +45,9 @@ namespace StandIn
         public static readonly List<string> Beacons = new List<string>();
         public static bool Foreground { get; private set; } = true;
         public static Activity Top => Stack.LastOrDefault(a => !a.IsFinishing);
+        /// <summary>The top activity while the app is in front and no request for a result covers it; else null.</summary>
+        public static Activity Front => Foreground && Pending.Count == 0 ? Top : null;
         internal static readonly List<Application.IActivityLifecycleCallbacks> Lifecycle = new List<Application.IActivityLifecycleCallbacks>();
-        internal static View Focused;
-        internal static bool KeyboardShown;
 
         internal static readonly Android.Net.ConnectivityManager Connectivity = new Android.Net.ConnectivityManager();
         public static readonly Android.Locations.LocationManager Location = new Android.Locations.LocationManager();
@@ -89,31 +88,30 @@ namespace StandIn
 
         // ---- the app: manifest, classes, resources ----
 
-        /// <summary>Installs the app from its output folder (manifest, resources, assets), creates its Application and starts the launcher.</summary>
+        /// <summary>Installs the app from its output folder (manifest, resources, assets), creates its Application and starts the launcher.
+        /// Its data go to dataDir (default: a new folder).</summary>
         public static void Boot(string dataDir = null)
         {
-            DataDir = dataDir ?? DataDir;
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             var manifest = XDocument.Load(Path.Combine(AppDir, "Properties", "AndroidManifest.xml")).Root;
             XNamespace a = AndroidNs;
             Package = (string)manifest.Attribute("package");
             VersionName = (string)manifest.Attribute(a + "versionName");
-            VersionCode = (int?)manifest.Attribute(a + "versionCode") ?? 0;
             Permissions = manifest.Elements("uses-permission").Select(p => (string)p.Attribute(a + "name")).ToList();
             var application = manifest.Element("application");
             LauncherActivity = application?.Elements("activity").Where(e =>
                     e.Descendants("action").Any(x => (string)x.Attribute(a + "name") == Intent.ActionMain) &&
                     e.Descendants("category").Any(x => (string)x.Attribute(a + "name") == Intent.CategoryLauncher))
                 .Select(e => Qualify((string)e.Attribute(a + "name"))).FirstOrDefault();
-            var appName = Qualify((string)application?.Attribute(a + "name"));
-            var appType = appName == null ? typeof(Application) : FindType(appName) ?? LoadAndFind(appName)
-                ?? throw new TypeLoadException("Application class not found: " + appName);
-            ResourceClass = appType.Assembly.GetType(Package + ".Resource") ?? appType.Assembly.GetType(appType.Namespace + ".Resource");
+            var appName = Qualify((string)application.Attribute(a + "name"));
+            var appType = FindType(appName) ?? LoadAndFind(appName) ?? throw new TypeLoadException("Application class not found: " + appName);
+            ResourceClass = appType.Assembly.GetType(Package + ".Resource");
             Run(() =>
             {
                 App = (Application)Activator.CreateInstance(appType, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
                 App.OnCreate();
-                if (LauncherActivity != null) StartActivity(new Intent { Component = new ComponentName(Package, LauncherActivity) }, null, -1);
+                if (LauncherActivity != null) StartActivity(new Intent { Component = new ComponentName(LauncherActivity) }, null, -1);
             });
             Idle();
         }
@@ -156,12 +154,11 @@ namespace StandIn
             return null;
         }
 
+        // A layout element: an Android.Widget class, or the app's own view by its full name.
         internal static Type ViewType(string name)
         {
-            var stub = typeof(View).Assembly;
-            var t = name.Contains('.') ? FindType(name)
-                : new[] { "Android.Widget.", "Android.Webkit.", "Android.Views." }.Select(ns => stub.GetType(ns + name)).FirstOrDefault(x => x != null);
-            return t != null && typeof(View).IsAssignableFrom(t) ? t : null;
+            var t = name.Contains('.') ? FindType(name) : typeof(View).Assembly.GetType("Android.Widget." + name);
+            return t != null && typeof(View).IsAssignableFrom(t) ? t : throw new Java.Lang.Exception("Binary XML file: Error inflating class " + name);
         }
 
         /// <summary>The value of the app's Resource.KIND.NAME (KIND: Layout, Id, Drawable, String...).</summary>
@@ -190,10 +187,7 @@ namespace StandIn
         internal static XDocument LayoutXml(int id)
         {
             var name = ResName("Layout", id) ?? throw new Java.Lang.Exception($"Resources$NotFoundException: layout 0x{id:x}");
-            var dir = Path.Combine(AppDir, "Resources", "layout");
-            var file = new[] { ".xml", ".axml" }.Select(ext => Path.Combine(dir, name + ext)).FirstOrDefault(File.Exists)
-                ?? throw new FileNotFoundException("layout " + name, Path.Combine(dir, name + ".xml"));
-            return XDocument.Load(file);
+            return XDocument.Load(Path.Combine(AppDir, "Resources", "layout", name + ".xml"));
         }
 
         internal static Java.Lang.Object SystemService(string name, Context context) => name switch
@@ -241,7 +235,6 @@ namespace StandIn
                 return;
             }
             var activity = (Activity)Activator.CreateInstance(type);
-            activity.Intent = intent;
             Stack.Add(activity);
             Foreground = true;
             Reconcile();
@@ -251,7 +244,7 @@ namespace StandIn
         public static void Reconcile()
         {
             var top = Top;
-            bool front = Foreground && Pending.Count == 0;
+            bool front = Front != null;
             foreach (var a in Stack.ToList()) if (a != top && a.State == 3) a.MoveTo(2);
             top?.MoveTo(front ? 3 : 1);
             foreach (var a in Stack.ToList()) if (a != top && a.State > 1) a.MoveTo(1);
@@ -274,7 +267,7 @@ namespace StandIn
         {
             Foreground = front;
             if (front && Top == null && LauncherActivity != null)
-                StartActivity(new Intent { Component = new ComponentName(Package, LauncherActivity) }, null, -1);
+                StartActivity(new Intent { Component = new ComponentName(LauncherActivity) }, null, -1);
             else Reconcile();
         }
 
@@ -290,8 +283,8 @@ namespace StandIn
         public static void SetBluetooth(bool on) => Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Switch(on);
 
         public static void SetLocation(double latitude, double longitude) =>
-            Location.Deliver(new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider)
-                { Latitude = latitude, Longitude = longitude, Accuracy = 5, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+            Location.Deliver(new Android.Locations.Location
+                { Latitude = latitude, Longitude = longitude });
 
         /// <summary>A beacon ("UUID MAJOR MINOR") comes into or goes out of range.</summary>
         public static void SetBeacon(string uuid, int major, int minor, bool inRange)
@@ -299,8 +292,7 @@ namespace StandIn
             var beacon = $"{Guid.Parse(uuid)} {major} {minor}";
             if (inRange ? Beacons.Contains(beacon) : !Beacons.Remove(beacon)) return;
             if (inRange) Beacons.Add(beacon);
-            if (Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsEnabled)
-                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Scanner.Beacon(beacon, inRange);
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BluetoothLeScanner?.Beacon(beacon, inRange);
         }
 
         /// <summary>The notifications shown, oldest first: (title, text).</summary>

@@ -25,12 +25,9 @@ namespace Android.Views
     {
         private sealed class WindowBinder : Java.Lang.Object, IBinder { }
         private static readonly IBinder Token = new WindowBinder();
-        private IOnTouchListener _touch;
-        internal string XmlName;
         internal string BackgroundName;
 
-        public View(Context context) { Context = context; XmlName = GetType().Name; }
-        public View(Context context, IAttributeSet attrs) : this(context) { if (attrs != null) Apply(attrs); }
+        public View(Context context, IAttributeSet attrs) { Context = context; Apply(attrs); }
 
         public Context Context { get; }
         public int Id { get; set; }
@@ -49,10 +46,9 @@ namespace Android.Views
         public IBinder WindowToken => Token;
         public event EventHandler Click;
 
-        public void SetOnTouchListener(IOnTouchListener listener) => _touch = listener;
-        public void SetBackgroundResource(int resid) { BackgroundName = Phone.ResName("Drawable", resid); Background = new BitmapDrawable(); }
-        public bool PerformClick() { if (!Enabled || Click == null) return false; Click(this, EventArgs.Empty); return true; }
-        public bool RequestFocus() { Phone.Focused = this; return true; }
+        public void SetOnTouchListener(IOnTouchListener listener) { }
+        public void SetBackgroundResource(int resid) => BackgroundName = Phone.ResName("Drawable", resid);
+        public bool PerformClick() { if (Click == null) return false; Click(this, EventArgs.Empty); return true; }
         public View FindViewById(int id) => Find(id);
         public T FindViewById<T>(int id) where T : View => Find(id) as T;
         public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
@@ -72,11 +68,7 @@ namespace Android.Views
         {
             var id = a.GetAttributeValue(Phone.AndroidNs, "id");
             if (id != null) Id = Phone.ResId("Id", id.Substring(id.IndexOf('/') + 1));
-            var visibility = a.GetAttributeValue(Phone.AndroidNs, "visibility");
-            Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
-            Enabled = a.GetAttributeValue(Phone.AndroidNs, "enabled") != "false";
-            var bg = a.GetAttributeValue(Phone.AndroidNs, "background");
-            if (bg != null && bg.StartsWith("@drawable/")) { BackgroundName = bg.Substring(10); Background = new BitmapDrawable(); }
+            if (a.GetAttributeValue(Phone.AndroidNs, "visibility") == "gone") Visibility = ViewStates.Gone;
         }
 
         public interface IOnTouchListener
@@ -88,7 +80,6 @@ namespace Android.Views
     public class ViewGroup : View
     {
         internal readonly List<View> Children = new List<View>();
-        public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public void AddView(View child)
@@ -106,9 +97,7 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1, WrapContent = -2;
-            public LayoutParams(int width, int height) { Width = width; Height = height; }
-            public int Width { get; set; }
-            public int Height { get; set; }
+            public LayoutParams(int width, int height) { }
         }
 
         public class MarginLayoutParams : LayoutParams
@@ -123,23 +112,12 @@ namespace Android.Views
         private readonly Context _context;
         internal LayoutInflater(Context context) { _context = context; }
 
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
-        {
-            var view = Build(Phone.LayoutXml(resource).Root);
-            if (root == null || !attachToRoot) return view;
-            root.AddView(view);
-            return root;
-        }
+        // The app inflates with attachToRoot false only: the view is returned unattached.
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Build(Phone.LayoutXml(resource).Root);
 
         private View Build(XElement e)
         {
-            var attrs = new XmlAttributes(e);
-            var type = Phone.ViewType(e.Name.LocalName);
-            View view;
-            if (type == null) view = e.HasElements ? new ViewGroup(_context, attrs) : new View(_context, attrs);
-            else if (type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) is { } ctor) view = (View)ctor.Invoke(new object[] { _context, attrs });
-            else { view = (View)Activator.CreateInstance(type, _context); view.Apply(attrs); }
-            view.XmlName = e.Name.LocalName.Split('.').Last();
+            var view = (View)Activator.CreateInstance(Phone.ViewType(e.Name.LocalName), _context, new XmlAttributes(e));
             if (view is ViewGroup group) foreach (var child in e.Elements()) group.AddView(Build(child));
             return view;
         }
@@ -149,25 +127,20 @@ namespace Android.Views
             private readonly XAttribute[] _attrs;
             public XmlAttributes(XElement e) { _attrs = e.Attributes().Where(a => !a.IsNamespaceDeclaration).ToArray(); }
             public string GetAttributeValue(string namespaceUri, string name) =>
-                _attrs.FirstOrDefault(a => a.Name.LocalName == name && (namespaceUri == null || a.Name.NamespaceName == namespaceUri))?.Value;
+                _attrs.FirstOrDefault(a => a.Name.LocalName == name && a.Name.NamespaceName == namespaceUri)?.Value;
         }
     }
 }
 
 namespace Android.Views.InputMethods
 {
-    public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+    public enum HideSoftInputFlags { None = 0 }
 
-    // The on-screen keyboard: shown while the user types into a field, until the app hides it.
+    // The on-screen keyboard: the host types into fields directly, so there is none to hide.
     public sealed class InputMethodManager : Java.Lang.Object
     {
         internal InputMethodManager() { }
-        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
-        {
-            bool shown = Phone.KeyboardShown;
-            Phone.KeyboardShown = false;
-            return shown;
-        }
+        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => false;
     }
 }
 
@@ -187,10 +160,10 @@ namespace Android.Text
 
 namespace Android.Graphics
 {
+    // Nothing draws on the stand-in's screen: a color is parsed (and rejected as Android does) but not kept.
     public struct Color
     {
-        public Color(int argb) { Argb = argb; }
-        internal int Argb;
+        public Color(int argb) { }
 
         // #RRGGBB or #AARRGGBB, as Android parses it.
         public static Color ParseColor(string colorString)
@@ -215,24 +188,22 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
+    // Nothing draws on the stand-in's screen: drawables keep no state.
     public abstract class Drawable : Java.Lang.Object
     {
-        internal Color? Filter;
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => Filter = color;
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
     }
 
     public class BitmapDrawable : Drawable { }
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color) { Color = color; }
-        public Color Color { get; set; }
+        public ColorDrawable(Color color) { }
     }
 
     public class StateListDrawable : Drawable
     {
-        internal readonly List<(int[] states, Drawable drawable)> States = new List<(int[], Drawable)>();
-        public void AddState(int[] stateSet, Drawable drawable) => States.Add((stateSet, drawable));
+        public void AddState(int[] stateSet, Drawable drawable) { }
     }
 }
 

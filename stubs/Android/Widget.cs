@@ -14,7 +14,6 @@ namespace Android.Widget
     public class TextView : View
     {
         private string _text = "";
-        public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public string Text
@@ -28,11 +27,9 @@ namespace Android.Widget
         }
 
         public TextUtils.TruncateAt Ellipsize { get; set; }
-        internal bool SingleLine;
-        internal int MaxWidth = int.MaxValue;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-        public void SetSingleLine(bool singleLine) => SingleLine = singleLine;
-        public void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
+        public void SetSingleLine(bool singleLine) { }
+        public void SetMaxWidth(int maxPixels) { }
 
         internal override void Apply(IAttributeSet a)
         {
@@ -43,58 +40,48 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class ImageView : View
     {
-        public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Drawable Drawable { get; private set; }
-        internal string DrawableName;
 
         internal override void Apply(IAttributeSet a)
         {
             base.Apply(a);
-            var src = a.GetAttributeValue(Phone.AndroidNs, "src");
-            if (src != null) { DrawableName = src.Substring(src.IndexOf('/') + 1); Drawable = new BitmapDrawable(); }
+            if (a.GetAttributeValue(Phone.AndroidNs, "src") != null) Drawable = new BitmapDrawable();
         }
     }
 
     public class LinearLayout : ViewGroup
     {
-        public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public new class LayoutParams : MarginLayoutParams
         {
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-            public float Weight { get; set; }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { }
         }
     }
 
     public class RelativeLayout : ViewGroup
     {
-        public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class FrameLayout : ViewGroup
     {
-        public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class ScrollView : FrameLayout
     {
-        public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
@@ -113,44 +100,26 @@ namespace Android.Widget
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
     }
 
-    // A list adapter over a list of items: each row is the layout resource, whose text view shows the item.
-    public class ArrayAdapter<T> : BaseAdapter
+    // A list adapter over a list of items. The app's adapters make their rows themselves (they override GetView).
+    public abstract class ArrayAdapter<T> : BaseAdapter
     {
-        private readonly Context _context;
-        private readonly int _resource;
         private readonly IList<T> _items;
 
-        public ArrayAdapter(Context context, int resource, IList<T> objects) { _context = context; _resource = resource; _items = objects; }
+        public ArrayAdapter(Context context, int resource, IList<T> objects) { Context = context; _items = objects; }
 
-        public Context Context => _context;
+        public Context Context { get; }
         public override int Count => _items.Count;
         public T GetItem(int position) => _items[position];
         public override long GetItemId(int position) => position;
-
-        public override View GetView(int position, View convertView, ViewGroup parent)
-        {
-            var view = convertView ?? new LayoutInflater(_context).Inflate(_resource, parent, false);
-            var text = view as TextView ?? FirstText(view);
-            if (text != null) text.Text = _items[position]?.ToString();
-            return view;
-        }
-
-        private static TextView FirstText(View v)
-        {
-            if (v is ViewGroup g) foreach (var c in g.Children) { var t = c as TextView ?? FirstText(c); if (t != null) return t; }
-            return null;
-        }
     }
 
     public class AdapterView : ViewGroup
     {
-        public AdapterView(Context context) : base(context) { }
         public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(View view, int position) { View = view; Position = position; }
-            public View View { get; }
+            public ItemClickEventArgs(View view, int position) { Position = position; }
             public int Position { get; }
         }
     }
@@ -159,7 +128,6 @@ namespace Android.Widget
     public class ListView : AdapterView
     {
         private IListAdapter _adapter;
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;

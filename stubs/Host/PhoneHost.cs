@@ -32,7 +32,7 @@ namespace StandIn
             if (_instance != null) return _instance;
             var host = new PhoneHost(echo);
             Phone.Output = host.Add;
-            Phone.Boot(dataDir ?? Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")));
+            Phone.Boot(dataDir);
             return _instance = host;
         }
 
@@ -98,9 +98,9 @@ namespace StandIn
 
         // ---- the screen ----
 
-        private static Activity Front => Phone.Foreground && Phone.Pending.Count == 0 ? Phone.Top : null;
+        private static Activity Front => Phone.Front ?? throw new HostError("the app is not in front");
 
-        private static Dialog TopDialog => Front?.Dialogs.LastOrDefault(d => d.IsShowing);
+        private static Dialog TopDialog => Phone.Front?.Dialogs.LastOrDefault(d => d.IsShowing);
 
         private static IEnumerable<View> Visible(View v)
         {
@@ -115,13 +115,13 @@ namespace StandIn
         private static string Describe(View v)
         {
             var text = v is TextView t && t.Text.Length > 0 ? $" \"{t.Text}\"" : "";
-            return $"{v.XmlName} {Name(v)}{text} {(v.Enabled ? "enabled" : "disabled")}";
+            return $"{v.GetType().Name} {Name(v)}{text} {(v.Enabled ? "enabled" : "disabled")}";
         }
 
         private void Show()
         {
             foreach (var p in Phone.Pending) Add($"pending: request {p.requestCode}");
-            var top = Front;
+            var top = Phone.Front;
             Add(top == null ? "activity: none (home screen)" : "activity: " + top.GetType().FullName);
             foreach (var v in Visible(top?.ContentView))
             {
@@ -143,7 +143,7 @@ namespace StandIn
 
         private static View Find(string id)
         {
-            var top = Front ?? throw new HostError("the app is not in front");
+            var top = Front;
             if (TopDialog != null) throw new HostError("a dialog is open");
             int resId = Phone.ResId("Id", id);
             return Visible(top.ContentView).FirstOrDefault(v => v.Id == resId) ?? throw new HostError("no visible view " + id);
@@ -169,8 +169,6 @@ namespace StandIn
         {
             if (!(Find(id) is EditText field)) { Add($"error: {id} is not a text field"); return; }
             if (!field.Enabled) { Add($"error: {id} is disabled"); return; }
-            field.RequestFocus();
-            Phone.KeyboardShown = true;
             field.Text = text;
         }
 
@@ -178,20 +176,20 @@ namespace StandIn
         {
             if (Phone.AnswerPending(Result.Canceled, null)) return;
             var dialog = TopDialog;
-            if (dialog != null) { if (dialog.IsCancelable) dialog.Cancel(); return; }
-            (Front ?? throw new HostError("the app is not in front")).OnBackPressed();
+            if (dialog != null) { if (dialog.IsCancelable) dialog.Dismiss(); return; }
+            Front.OnBackPressed();
         }
 
         private void PressDialog(bool ok)
         {
             var dialog = TopDialog ?? throw new HostError("no dialog");
             if (dialog.Press(ok ? Android.Content.DialogButtonType.Positive : Android.Content.DialogButtonType.Negative)) return;
-            if (!ok && dialog.IsCancelable) dialog.Cancel();
+            if (!ok && dialog.IsCancelable) dialog.Dismiss();
             else Add($"error: the dialog has no {(ok ? "OK" : "cancel")} button");
         }
 
         private static WebView Web() =>
-            Visible((Front ?? throw new HostError("the app is not in front")).ContentView).OfType<WebView>().FirstOrDefault()
+            Visible(Front.ContentView).OfType<WebView>().FirstOrDefault()
             ?? throw new HostError("no visible web view");
 
         // The page's file field opens the chooser (unless one is pending); the file picked answers it.
