@@ -83,7 +83,8 @@ namespace PanelApp.Tests.App
         public string Open(Type activity, Type expected = null)
         {
             Do("open");
-            while (Host.Execute("show").Contains("dialog:"))
+            // The alert batch shows a queued alert within a second: dismiss alerts until none comes for longer.
+            while (Host.Execute("show").Contains("dialog:") || Do("wait 1.2", "show").Contains("dialog:"))
             {
                 Do("dialog ok");
             }
