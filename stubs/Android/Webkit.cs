@@ -85,7 +85,8 @@ namespace Android.Webkit
         public void OnReceiveValue(Java.Lang.Object value)
         {
             var files = value is Java.Lang.JavaArray a ? a.Items : new[] { value };
-            Phone.Print("web file input: " + string.Join(", ", files.Where(f => f != null)));
+            var names = string.Join(", ", files.Where(f => f != null));
+            Phone.Print("web file input: " + (names == "" ? "none" : names));
         }
     }
 

@@ -82,7 +82,7 @@ namespace StandIn
                 case "dialog": Phone.Run(() => PressDialog(a[0] == "ok")); break;
                 case "web": Phone.Run(() => Add(Web().Navigate(a[0]) ? "web: loaded " + a[0] : "web: taken by the app: " + a[0])); break;
                 case "scroll": Phone.Run(() => Web().ScrollBy(0, a[0] == "down" ? 200 : -200)); break;
-                case "pick": Pick(Path.GetFullPath(a[0])); break;
+                case "pick": Pick(a.Length > 0 ? Path.GetFullPath(a[0]) : null); break;
                 case "net": Phone.SetNetwork(a[0] == "wifi" ? Android.Net.TransportType.Wifi : a[0] == "cell" ? Android.Net.TransportType.Cellular : (Android.Net.TransportType?)null); break;
                 case "bluetooth": Phone.Run(() => Phone.SetBluetooth(a[0] == "on")); break;
                 case "geo": Phone.Run(() => Phone.SetLocation(double.Parse(a[0], CultureInfo.InvariantCulture), double.Parse(a[1], CultureInfo.InvariantCulture))); break;
@@ -192,7 +192,7 @@ namespace StandIn
             Visible(Front.ContentView).OfType<WebView>().FirstOrDefault()
             ?? throw new HostError("no visible web view");
 
-        // The page's file field opens the chooser (unless one is pending); the file picked answers it.
+        // The page's file field opens the chooser (unless one is pending); the file picked, if one is given, answers it.
         private void Pick(string path)
         {
             if (Phone.Pending.Count == 0)
@@ -207,7 +207,7 @@ namespace StandIn
                 Phone.Idle();
                 if (Phone.Pending.Count == 0) return;
             }
-            Phone.Run(() => Phone.AnswerPending(Result.Ok, new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(path)))));
+            if (path != null) Phone.Run(() => Phone.AnswerPending(Result.Ok, new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(path)))));
         }
     }
 }

@@ -208,6 +208,8 @@ namespace PanelApp.Tests.App
 
             var file = Path.GetTempFileName();
             Assert.Contains("web file input: file://" + file, _phone.Do("pick " + file));
+            Assert.Contains("pending: request 100", _phone.Do("pick"));
+            Assert.Contains("web file input: none", _phone.Do("back"));
         }
 
         [Fact]

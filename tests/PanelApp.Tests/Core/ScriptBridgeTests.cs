@@ -31,11 +31,11 @@ namespace PanelApp.Tests.Core
         {
             var runner = Runner();
             Assert.True(ScriptEngineExecutionHelper.ProcessScriptUrl(
-                "lormeniamobilebridge://updateLoginStatus?data=" + Uri.EscapeDataString("[\"loggedin\",\"12\",\"ann\"]") + "&return=false&_='v'", runner));
+                "lormeniamobilebridge://updateLoginStatus?data=" + Uri.EscapeDataString("[\"loggedin\",\"12\",\"ann?\"]") + "&return=false&_='v'", runner));
             Assert.False(ScriptEngineExecutionHelper.ProcessScriptUrl("https://portal.example/page", runner));
 
             runner.ExecuteShortScript("func('updateLoginStatus', ['loggedout', 3, 'bob']); var r = funcVar('twice', [21]); func('updateLoginStatus', [r, 0, '']);");
-            Assert.Equal(new[] { "loggedin|12|ann", "loggedout|3|bob", "42|0|" }, _calls);
+            Assert.Equal(new[] { "loggedin|12|ann?", "loggedout|3|bob", "42|0|" }, _calls);
         }
 
         [Fact]

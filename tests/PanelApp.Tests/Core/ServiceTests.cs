@@ -75,12 +75,15 @@ namespace PanelApp.Tests.Core
             new LocationDataManager().SetLocation(new Location { LocationId = 5, SurveyId = "s1" });
 
             var jobs = PanelMobile.Instance.GetService<IScheduledJobService>();
+            Assert.True(System.Threading.Tasks.Task.Run(jobs.StopAndWait).Wait(5000), "stopping a service that never started returns");
+            var data = new ScheduledJobDataManager();
+            data.InsertJobInfoIfNotExist(new ScheduledJobInfo { JobId = "unreadable", Type = ScheduledJobType.ScriptFunctionStartSurvey, Content = "{", NextRunTime = DateTime.Now.AddDays(-1) });
             jobs.AddScheduledJob(ScheduledJobInfoFactory.CreateCleanUpLocationScriptHistoryJob());
             jobs.AddScheduledJob(ScheduledJobInfoFactory.CreateScriptFunctionStartSurveyJob("m", 0, 0, "q", 5, SurveyLaunchType.Panel, ""));
-            var data = new ScheduledJobDataManager();
             CorePlatform.OutsideTestContext(jobs.Start);
 
             Assert.True(CorePlatform.WaitFor(() => data.GetJobInfo(ScheduledJobId.ScriptFunctionStartSurvey) == null));
+            Assert.Null(data.GetJobInfo("unreadable"));
             Assert.True(CorePlatform.WaitFor(() => data.GetJobInfo(ScheduledJobId.CleanUpLocationTriggerScriptHistoryCleanUp).NextRunTime > DateTime.Now.AddHours(23)));
             Assert.Equal(2, scripts.GetLastLocationTrigger(0).LocationId);
             Assert.Null(scripts.GetLastLocationTrigger(1));

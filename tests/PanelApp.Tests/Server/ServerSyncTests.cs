@@ -161,6 +161,13 @@ namespace PanelApp.Tests.Server
             var error = new EventLogDataManager().GetEventLogs(0, 1000).Last();
             Assert.Equal(CommonConstants.EventLogType.Error, error.Type);
             Assert.Contains("\"StatusCode\":\"401\"", error.Properties);
+
+            // A failure of the core's own, with no HTTP status, is logged without one.
+            EventLogger.SyncError("no status", new System.Collections.Generic.Dictionary<string, object>(),
+                new SyncTaskEventArgs { FailedExcpetion = new PanelMobilePathNotInitailizedException() });
+            error = new EventLogDataManager().GetEventLogs(0, 1000).Last();
+            Assert.Equal("no status", error.Message);
+            Assert.DoesNotContain("StatusCode", error.Properties);
         }
 
         [Fact]

@@ -200,7 +200,7 @@ namespace CoreLibrary.Geofencing
             {
                 //show an Notification for tracing
                 PanelMobile.Instance.GetService<INotificationManager>().DisplayNotification("(ERROR - StartOpenSurvey): " + e.Message + " " + e.StackTrace);
-                EventLogger.AppError("StartOpenSurvey script function error: {logMessage}", _currentLocationData.Location, e);
+                EventLogger.AppError("StartOpenSurvey script function error: " + surveyDetailMessage, _currentLocationData.Location, e);
             }
         }
 

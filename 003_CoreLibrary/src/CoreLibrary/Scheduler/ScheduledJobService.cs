@@ -1,5 +1,6 @@
 using System;
 using CoreLibrary.App;
+using CoreLibrary.App.Logging;
 using CoreLibrary.Data;
 using CoreLibrary.Data.Model;
 using CoreLibrary.Scheduler.Job;
@@ -28,19 +29,28 @@ namespace CoreLibrary.Scheduler
             //process each job
             foreach (var info in jobInfos)
             {
-                //convert info container to actual job
-                var job = DeserializeJob(info);
-                job.Process();
+                try
+                {
+                    //convert info container to actual job
+                    var job = DeserializeJob(info);
+                    job.Process();
 
-                //if recurring, schedule to run again
-                if (job.IsRecurring)
-                {
-                    _jobDataManager.UpdateJobInfo(ConvertJobToInfo(job, info));
+                    //if recurring, schedule to run again
+                    if (job.IsRecurring)
+                    {
+                        _jobDataManager.UpdateJobInfo(ConvertJobToInfo(job, info));
+                    }
+                    //else, remove from DB. It has already run once
+                    else
+                    {
+                        _jobDataManager.DeleteJobInfo(job.JobId);
+                    }
                 }
-                //else, remove from DB. It has already run once
-                else
+                catch (Exception e)
                 {
-                    _jobDataManager.DeleteJobInfo(job.JobId);
+                    //a job that cannot run is removed, so it does not fail again every pass
+                    EventLogger.AppError("Scheduled job failed", e);
+                    _jobDataManager.DeleteJobInfo(info.JobId);
                 }
             }
         }

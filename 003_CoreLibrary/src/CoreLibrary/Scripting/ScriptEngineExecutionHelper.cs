@@ -39,9 +39,8 @@ namespace CoreLibrary.Scripting
                     // A bridge URL with no '?' makes IndexOf return -1 and Substring throw, which
                     // the generic catch reports.
                     var functionName = trimmedUrl2.Substring(0, trimmedUrl2.IndexOf('?'));
-                    // Everything after the first '?' is rejoined without separators, so any
-                    // further '?' characters disappear from the query.
-                    var queryString = string.Join(string.Empty, trimmedUrl2.Split('?').Skip(1).ToArray());
+                    // Everything after the first '?' is the query, further '?' characters included.
+                    var queryString = trimmedUrl2.Substring(trimmedUrl2.IndexOf('?') + 1);
                     var queryParams = ParseQueryString(queryString);
 
                     var uri = queryParams.Get("data");

@@ -42,6 +42,7 @@ namespace CoreLibrary.Utils
                 _quit = false;
                 if (!_worker.IsBusy)
                 {
+                    _processEndEvent.Reset();
                     _worker.RunWorkerAsync();
                     CoreLibrary.App.Logging.ConsoleLogger.LifeCycle(this, "Service started");
                 }
@@ -63,7 +64,10 @@ namespace CoreLibrary.Utils
             {
                 _quit = true;
                 _resetEvent.Set();
-                _processEndEvent.WaitOne();
+                if (_worker.IsBusy)
+                {
+                    _processEndEvent.WaitOne();
+                }
             }
         }
 
@@ -80,19 +84,24 @@ namespace CoreLibrary.Utils
 
         private void ServiceWork(object sender, DoWorkEventArgs args)
         {
-            ServiceWorkStarted();
-
-            while (!_quit)
+            try
             {
-                ProcessWork();
+                ServiceWorkStarted();
 
-                if (!HasMoreWork())
+                while (!_quit)
                 {
-                    _resetEvent.WaitOne(TimeSpan.FromSeconds(SleepTime));
+                    ProcessWork();
+
+                    if (!HasMoreWork())
+                    {
+                        _resetEvent.WaitOne(TimeSpan.FromSeconds(SleepTime));
+                    }
                 }
             }
-
-            _processEndEvent.Set();
+            finally
+            {
+                _processEndEvent.Set();
+            }
         }
     }
 }

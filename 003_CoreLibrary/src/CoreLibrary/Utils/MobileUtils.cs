@@ -78,13 +78,17 @@ namespace CoreLibrary.Utils
 				}
 				var value = "";
 				try{
-					value = parsedQueryString.Get(key.ToString());
+					value = parsedQueryString.Get(key);
 					if (String.IsNullOrEmpty(value))
 					{
 						value = "";
 					}
 				}catch(Exception e){}
-				encodedQueryString.Append(key.ToString()).Append("=").Append(HttpUtility.UrlEncode(value));
+				if (key != null)
+				{
+					encodedQueryString.Append(HttpUtility.UrlEncode(key)).Append("=");
+				}
+				encodedQueryString.Append(HttpUtility.UrlEncode(value));
 			}
 			return encodedQueryString.ToString();
 		}                  

@@ -22,7 +22,7 @@ namespace CoreLibrary.App.Logging
 
 		public const string PanelistId = "PanelistId";
 
-        public const string DeviceEncrypted = "DeviceEncrypted ";
+        public const string DeviceEncrypted = "DeviceEncrypted";
 
         public const string DeviceSupportCipherSuites = "DeviceSupportedCipherSuites";
 

@@ -7,7 +7,7 @@ namespace CoreLibrary.App.MessageSystem
 {
     public class MessageHub
     {
-        private static MessageHub _instance;
+        private static readonly MessageHub _instance = new MessageHub();
 
         private readonly Dictionary<Type, IMessageReceiver> _receivers =
             new Dictionary<Type, IMessageReceiver>();
@@ -21,7 +21,7 @@ namespace CoreLibrary.App.MessageSystem
         {
         }
 
-        public static MessageHub Open => _instance ?? (_instance = new MessageHub());
+        public static MessageHub Open => _instance;
 
         public void SendMessage(Message message, MessageDeliverFailAction failActions,
             params Type[] receivers)

@@ -31,7 +31,7 @@ namespace CoreLibrary.Sychronization.Task
                 return HttpStatusCode.InternalServerError;
             }
 
-            if (FailedExcpetion is PanelMobileException)
+            if (FailedExcpetion is PanelMobileSynchronizationException)
             {
                 return ((PanelMobileSynchronizationException)FailedExcpetion).ResponseCode;
             }

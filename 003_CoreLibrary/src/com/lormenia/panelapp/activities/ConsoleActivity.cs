@@ -76,6 +76,11 @@ namespace com.lormenia.panelapp.activities
                         GetValueCallBack().OnReceiveValue(results);
                     }
                 }
+                else
+                {
+                    // A cancelled chooser still answers the page, or its file input stays waiting.
+                    GetValueCallBack()?.OnReceiveValue(null);
+                }
             }
         }
 

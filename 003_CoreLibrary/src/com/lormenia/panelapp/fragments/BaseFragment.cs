@@ -157,7 +157,7 @@ namespace com.lormenia.panelapp.fragments
             {
                 if (_progressDialog != null && _progressDialog.IsShowing)
                 {
-                    _progressDialog.Hide();
+                    _progressDialog.Dismiss();
                 }
 
                 _uiHandler?.RemoveMessages(HandlerMsgTimeoutModal);
@@ -166,7 +166,7 @@ namespace com.lormenia.panelapp.fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {   
-            if (savedInstanceState == null || _isForceRedraw)
+            if (savedInstanceState == null || _isForceRedraw || _rootView == null)
             {
                 if (_uiHandler == null)
                 {
@@ -195,7 +195,7 @@ namespace com.lormenia.panelapp.fragments
 
         public void PostUi(Action operation)
         {
-            _uiHandler.Post(operation);
+            _uiHandler?.Post(operation);
         }
 
         protected abstract void InitContentView(View rootView, LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState);

@@ -134,6 +134,7 @@ namespace com.lormenia.panelapp.utils
 
 	        if (!System.IO.File.Exists(FileAddressMac))
 	        {
+	            wifiManager.SetWifiEnabled(WifiState.Enabled == wifiState);
 	            return "";
 	        }
 	        StringBuilder fileData = new StringBuilder();
