@@ -124,13 +124,13 @@ namespace CoreLibrary.Geofencing
             try
             {
                 //restrict the trigger delay up to 10 minutes
-                int delayInSecondsTrimmed = (delayInSeconds > 600 ? 600 : delayInSeconds);
+                int delayInSecondsTrimmed = (delayInSeconds > LocationScriptConstants.MaxStartSurveyDelayInSecond ? LocationScriptConstants.MaxStartSurveyDelayInSecond : delayInSeconds);
 
                 // Built from the capped delay, so a request of 900 seconds logs "Delay: 600s".
                 surveyDetailMessage = GetSurveyString(minDurationInLocation, delayInSecondsTrimmed);
 
                 //when trigger survey, we should use the template origin surveyId
-                if (delayInSecondsTrimmed < 10)
+                if (delayInSecondsTrimmed < LocationScriptConstants.MinStartSurveyDelayInSecond)
                 {
                     // Delays under 10 seconds, including zero and negative values, start the
                     // survey now. The survey id is empty because the Panel launch type makes the
@@ -173,13 +173,13 @@ namespace CoreLibrary.Geofencing
             try
             {
                 //restrict the trigger delay up to 10 minutes
-                int delayInSecondsTrimmed = (delayInSeconds > 600 ? 600 : delayInSeconds);
+                int delayInSecondsTrimmed = (delayInSeconds > LocationScriptConstants.MaxStartSurveyDelayInSecond ? LocationScriptConstants.MaxStartSurveyDelayInSecond : delayInSeconds);
 
                 // Here the log string also names the override survey id, e.g. "Triggered SurveyId:
                 // S1, Delay: 30s, MinDuration: 120".
                 surveyDetailMessage = GetSurveyString(minDurationInLocation, delayInSecondsTrimmed, surveyId);
 
-                if (delayInSecondsTrimmed < 10)
+                if (delayInSecondsTrimmed < LocationScriptConstants.MinStartSurveyDelayInSecond)
                 {
                     // Uses the same 10-second split as StartSurvey, but with the Open launch type,
                     // so the helper launches the passed surveyId instead of the location's.
@@ -214,9 +214,7 @@ namespace CoreLibrary.Geofencing
             var surveyInProgressMessage = MessageFactory.CreateScriptFunctionIsSurveyInProgress();
 
             MessageHub.Open.SendMessage(surveyInProgressMessage, MessageDeliverFailAction.Discard, typeof(PanelPortalWebPresenter));
-            bool isSurveyInProgress = (bool)surveyInProgressMessage.Get(MessageParamKey.IsSurveyInProgress);
-
-            return isSurveyInProgress;
+            return (bool)surveyInProgressMessage.Get(MessageParamKey.IsSurveyInProgress);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace CoreLibrary.Geofencing
             // Durations under 30 seconds skip the database check; longer ones must pass
             // ValidateMinDuration for this location. Example: 20 proceeds directly, while 300
             // proceeds only if ValidateMinDuration(locationId, 300) returns true.
-            if (minDurationInLocationInSeconds < 30 ||
+            if (minDurationInLocationInSeconds < LocationScriptConstants.MinStartSurveyValidationInSecond ||
                 new LocationTriggerDataManager().ValidateMinDuration(locationId, minDurationInLocationInSeconds))
             {
                 //retrieve location from data base

@@ -58,7 +58,7 @@ namespace CoreLibrary.Sychronization
             builder.AppendLine(customMessage);
             builder.AppendFormat("Response[{0}]: {1}", (int) _response.StatusCode, _response.ReasonPhrase);
 
-            if ((int) _response.StatusCode == 500)
+            if (_response.StatusCode == HttpStatusCode.InternalServerError)
             {
                 var content = _response.Content.ReadAsStringAsync().Result;
                 if (!string.IsNullOrEmpty(content))

@@ -85,7 +85,7 @@ namespace CoreLibrary.Sychronization.Task
                 request.SetHeader(XLormeniaSelfCompletionToken, EventLogUploadToken);
                 using(var response = request.GetResponse())
                 {
-                    if ((int)response.StatusCode != 200)
+                    if (response.StatusCode != System.Net.HttpStatusCode.OK)
                         throw new PanelMobileSynchronizationException(response.GetErrorMessage("Failed to upload event logs"), response.StatusCode);
                 }
             }

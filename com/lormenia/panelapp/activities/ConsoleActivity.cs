@@ -58,7 +58,7 @@ namespace com.lormenia.panelapp.activities
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == 100)
+            if (requestCode == AndroidActivityRequestCodes.SurveyFileChooser)
             {
                 if (resultCode == Result.Ok && GetValueCallBack() != null)
                 {
