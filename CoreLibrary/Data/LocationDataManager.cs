@@ -231,9 +231,7 @@ namespace CoreLibrary.Data
 
         private List<Location> GetBeaconLocations(SQLiteConnection connection)
         {
-            var beaconLocations = new List<Location>();
-            beaconLocations = connection.Table<Location>().Where(l => l.UUID != null && l.UUID.Equals("") == false).ToList();
-            return beaconLocations;
+            return connection.Table<Location>().Where(l => l.UUID != null && l.UUID.Equals("") == false).ToList();
         }
 
         public List<Location> GetGeofenceLocations()

@@ -92,8 +92,7 @@ namespace CoreLibrary.Sychronization
 
         public bool HasMoreSync()
         {
-            var result = _syncInfoDataManager.HasSyncTask(SyncTaskStatus.Ready);
-            return result;
+            return _syncInfoDataManager.HasSyncTask(SyncTaskStatus.Ready);
         }
 
         protected virtual void RunSync(BaseSyncTask task)

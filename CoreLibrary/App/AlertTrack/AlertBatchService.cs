@@ -18,14 +18,14 @@ namespace CoreLibrary.App.AlertTrack
             get { return 1; }
         }
 
-        private List<AlertTrackItem> _item;
+        private List<AlertTrackItem> _items;
         private AlertTrackItem _current;
         private object _alertListLock = new object();
 
         public AlertBatchService()
             : base()
         {
-            _item = new List<AlertTrackItem>();
+            _items = new List<AlertTrackItem>();
         }
 
         protected override void ServiceWorkStarted()
@@ -116,12 +116,12 @@ namespace CoreLibrary.App.AlertTrack
 
         private List<AlertTrackItem> PopAlerts()
         {
-            List<AlertTrackItem> trackItems = new List<AlertTrackItem>();
+            List<AlertTrackItem> trackItems;
             
             lock (_alertListLock)
             {
-                trackItems = _item.ToList();
-                _item.Clear();
+                trackItems = _items.ToList();
+                _items.Clear();
             }
             
             return trackItems;
@@ -131,7 +131,7 @@ namespace CoreLibrary.App.AlertTrack
         {
             lock (_alertListLock)
             {
-                _item.Add(item);
+                _items.Add(item);
             }
         }
 
@@ -141,7 +141,7 @@ namespace CoreLibrary.App.AlertTrack
             {
                 foreach (AlertTrackItem item in items)
                 {
-                    _item.Add(item);
+                    _items.Add(item);
                 }
             }
         }

@@ -49,9 +49,8 @@ namespace com.lormenia.panelapp
         {
             get
             {
-                var version = MainApplication.AppContext.PackageManager.GetPackageInfo(
+                return MainApplication.AppContext.PackageManager.GetPackageInfo(
                     MainApplication.AppContext.PackageName, 0).VersionName;
-                return version;
             }
         }
 
@@ -61,11 +60,9 @@ namespace com.lormenia.panelapp
         {
             get
             {
-                var dataProvider = new DevicePrefDataManager();
-                var pushId = dataProvider
+                return new DevicePrefDataManager()
                     .GetPref("deviceprefkeys_pushid", "")
                     .Value;
-                return pushId;
             }
         }
 

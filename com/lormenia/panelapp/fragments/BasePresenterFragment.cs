@@ -30,8 +30,7 @@ namespace com.lormenia.panelapp.fragments
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            System.Type type = typeof(T);
-            _presenter = (T)System.Activator.CreateInstance(type);
+            _presenter = (T)System.Activator.CreateInstance(typeof(T));
         }
 
         protected override void OnCreateContentView()

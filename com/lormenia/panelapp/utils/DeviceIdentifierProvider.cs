@@ -28,8 +28,8 @@ namespace com.lormenia.panelapp.utils
 
 	    private static string GetAndroidId(Context context)
 	    {
-	        var wssaid = Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
-            return wssaid ?? Guid.NewGuid().ToString();
+	        var androidId = Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
+            return androidId ?? Guid.NewGuid().ToString();
 	    }
 
 	    [Obsolete("Due to permission required, skipping getting phone chip ID. Instead always use MAC Address")]
@@ -150,8 +150,7 @@ namespace com.lormenia.panelapp.utils
 	        var macAddress = fileData.ToString().Trim();
 
 	        // Turn wifi back to previous state
-	        var on = WifiState.Enabled == wifiState;
-	        wifiManager.SetWifiEnabled(on);
+	        wifiManager.SetWifiEnabled(WifiState.Enabled == wifiState);
 
 	        return macAddress;
 	    }
