@@ -33,22 +33,22 @@ namespace CoreLibrary.Data
 
         public PrefType GetPref(string key, string defaultValue)
         {
-            PrefType pp = default(PrefType);
+            PrefType pref = default(PrefType);
             _dataManager.Perform(delegate(SQLiteConnection connection)
             {
-                pp = GetPref(connection, key, defaultValue);
+                pref = GetPref(connection, key, defaultValue);
             });
-            return pp;
+            return pref;
         }
 
         public double GetPrefDouble(string key, double defaultValue)
         {
-            double pp = defaultValue;
+            double value = defaultValue;
             _dataManager.Perform(delegate(SQLiteConnection connection)
             {
-                pp = GetPrefDouble(connection, key, defaultValue);
+                value = GetPrefDouble(connection, key, defaultValue);
             });
-            return pp;
+            return value;
         }
 
         public PrefType GetPref(SQLiteConnection connection, string key, string defaultValue)

@@ -28,36 +28,36 @@ namespace CoreLibrary.Scripting
         {
             // The whole URL is decoded before parsing, so the JSON in the data parameter is read
             // in its unescaped form.
-            string trimmedUrl = HttpUtility.UrlDecode(url);
-            if (trimmedUrl.StartsWith("lormeniamobilebridge://"))
+            string decodedUrl = HttpUtility.UrlDecode(url);
+            if (decodedUrl.StartsWith("lormeniamobilebridge://"))
             {
                 //Helper to parser the url, there should be a cleaner way for this
                 try
                 {
-                    var trimmedUrl2 = trimmedUrl.Substring("lormeniamobilebridge://".Length);
+                    var trimmedUrl = decodedUrl.Substring("lormeniamobilebridge://".Length);
                     
                     // A bridge URL with no '?' makes IndexOf return -1 and Substring throw, which
                     // the generic catch reports.
-                    var functionName = trimmedUrl2.Substring(0, trimmedUrl2.IndexOf('?'));
+                    var functionName = trimmedUrl.Substring(0, trimmedUrl.IndexOf('?'));
                     // Everything after the first '?' is the query, further '?' characters included.
-                    var queryString = trimmedUrl2.Substring(trimmedUrl2.IndexOf('?') + 1);
+                    var queryString = trimmedUrl.Substring(trimmedUrl.IndexOf('?') + 1);
                     var queryParams = ParseQueryString(queryString);
 
-                    var uri = queryParams.Get("data");
+                    var data = queryParams.Get("data");
 
-                    if (uri.Equals("undefined"))
+                    if (data.Equals("undefined"))
                     {
                         throw new ScriptParameterUndefinedException(functionName);
                     }
 
                     // A single value is wrapped in brackets so it deserializes as a one-element
                     // list, e.g. "abc" with its quotes becomes ["abc"].
-                    if(uri[0] != '[')
+                    if(data[0] != '[')
                     {
-                        uri = string.Format("[{0}]", uri);
+                        data = string.Format("[{0}]", data);
                     }
 
-                    var paramList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(uri);
+                    var paramList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(data);
                    
                     // bool.Parse accepts only true or false, in any letter case.
                     var hasReturnValue = bool.Parse(queryParams["return"]);

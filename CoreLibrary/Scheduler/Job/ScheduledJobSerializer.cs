@@ -4,9 +4,9 @@ namespace CoreLibrary.Scheduler.Job
 {
     public static class ScheduledJobSerializer
     {
-        public static string Serialize(BaseScheduledJob task)
+        public static string Serialize(BaseScheduledJob job)
         {
-            return JsonConvert.SerializeObject(task);
+            return JsonConvert.SerializeObject(job);
         }
 
         public static object Deserialize(string json, System.Type type)
